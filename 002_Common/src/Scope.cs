@@ -1,0 +1,10 @@
+/// <summary>
+/// Target groups an effect can apply to.
+/// </summary>
+public enum Scope
+{
+	Self,
+	Team,
+	Prey,
+	All
+}

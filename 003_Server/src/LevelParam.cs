@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelParam : MonoBehaviour {
+
+    public int level_id = 0;
+}

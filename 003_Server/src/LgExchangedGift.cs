@@ -1,0 +1,166 @@
+using GCore;
+using UnityEngine;
+using Common;
+using System.Collections.Generic;
+
+public class LgExchangedGift : MonoBehaviour
+{
+    class GiftItem
+    {
+        public int id;
+        public int count;
+    }
+
+    string title = string.Empty;
+    string explain = string.Empty;
+
+    List<GiftItem> items = new List<GiftItem>();
+    
+	public bool Parse()
+	{
+        try
+        {
+            string args = Game.CurrentScene.args[0].ToString();
+
+            string[] ss = args.Split('^');
+
+            title = ss[0];
+            explain = ss[1];
+
+            string[] zz = ss[2].Split(';');
+
+            for (int i = 0; i < zz.Length; i++)
+            {
+                string[] x = zz[i].Split('|');
+
+                GiftItem gi = new GiftItem();
+                gi.id = int.Parse(x[0]);
+                gi.count = int.Parse(x[1]);
+
+                if (gi.count > 0)
+                {
+                    items.Add(gi);
+                }
+            }
+
+            return true;
+        }
+        catch (System.Exception e)
+        {
+            LgMessageBox.ShowSingleDialog("兑换码不存在或已经被兑换", "OnCancel");
+        }
+
+        return false;
+    }
+
+    void Start()
+    {
+        bool ret = Parse();
+        UpdateUI();
+
+        if (ret)
+        {
+            UpdateDate();
+        }
+    }
+    
+    void UpdateDate()
+    {
+        PlayerInfo tmp;
+        if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out tmp) > 0)
+        {
+            Global.Host = tmp;
+
+            for (int i = 0; i < items.Count; i++ )
+            {
+                Item k = AssetLoader.Instance.items.Find(s => s.id == items[i].id);
+
+                if (k != null)
+                {
+                    if (k.type == Item.Type.Sword ||
+                        k.type == Item.Type.Heart ||
+                        k.type == Item.Type.SoulRock ||
+                        k.type == Item.Type.Book ||
+                        k.type == Item.Type.Skill)
+                    {
+                        Global.Host.AddItem(k.id, items[i].count);
+                    }
+                    else if (k.type == Item.Type.Meat)
+                    {
+                        Global.Host.hasMeatCount += items[i].count;
+                    }
+                    else if (k.type == Item.Type.Coupon)
+                    {
+                        Global.Host.coupon += items[i].count * (int)k.userdata;
+                    }
+                    else if (k.id == 100)
+                    {
+                        Global.Host.gem += UnityEngine.Mathf.Min(items[i].count, 1000);
+                    }
+                }
+            }
+
+            Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
+            AnalogServer.WriteObjectToCache(Global.Host);
+        }
+    }
+
+    void UpdateUI()
+    {
+        UILabel label = transform.FindChild("Camera/Anchor/Panel/Title/Label").GetComponent<UILabel>();
+        label.text = title;
+        
+        for (int i = 1; i < 7; i++ )
+        {
+            Transform gt = transform.FindChild("Camera/Anchor/Panel/G" + i);
+
+            UISprite ic = gt.FindChild("Sprite").GetComponent<UISprite>();
+            UILabel ia = gt.FindChild("Label").GetComponent<UILabel>();
+
+            if (i <= items.Count)
+            {
+                Item k = AssetLoader.Instance.items.Find(s => s.id == items[i - 1].id);
+
+                if (k != null)
+                {
+                    ic.spriteName = k.icon;
+                    ia.text = "X" + items[i - 1].count;
+                    continue;
+                }
+            }
+
+            gt.gameObject.SetActive(false);
+        }
+    }
+
+    void OnReceive()
+    {
+        transform.FindChild("Camera/Anchor/Panel/Mask").gameObject.SetActive(true);
+
+         UnityEngine.Transform rec = transform.FindChild("Camera/Anchor/Panel/ReceiveBtn");
+        rec.gameObject.SetActive(false);
+
+        string bb = "lingqulibao";
+
+        if (Global.Language == Language.English)
+        {
+            bb = "lingqulibao_en";
+        }
+
+        GameObject tatolFx = Instantiate(Resources.Load(bb)) as GameObject;
+        tatolFx.layer = gameObject.layer;
+        tatolFx.transform.parent = rec.parent;
+
+        tatolFx.transform.localPosition = UnityEngine.Vector3.zero;
+        tatolFx.transform.localScale = UnityEngine.Vector3.one * 120;
+
+        UnityEngine.Object.Destroy(tatolFx, 2.4f);
+
+        Game.ChangeScene("Setting", 2.6f);
+    }
+
+    void OnCancel()
+    {
+        Game.ChangeScene("Setting", 0.0f);
+    }
+}
