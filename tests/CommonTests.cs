@@ -1,3 +1,4 @@
+extern alias CommonLib;
 using System;
 using System.Collections.Generic;
 using Common;
@@ -145,7 +146,7 @@ public class CommonTests
 		p.GenPets(1001).hatching = 11;
 		p.InsertUsedPet(1, p.holdPets[0].uid);
 		p.passScenes.Add(new LevelInfo { levelID = 3, star = 2 });
-		var back = Serialize.DeserializeObjectXml<PlayerInfo>(Serialize.SerializeObjectXml(p));
+		var back = CommonLib::Common.Serialize.DeserializeObjectXml<PlayerInfo>(CommonLib::Common.Serialize.SerializeObjectXml(p));
 		Assert.Equal("Ann", back.username);
 		Assert.Equal(12, back.gem);
 		Assert.Equal(7, back.arenaRank);

@@ -245,7 +245,8 @@ public class Effect : IData
 [Serializable]
 public class Level : IData
 {
-	public enum Mode : int{Normal, Unlimited, Extreme}
+	public enum Mode : int{Normal, Unlimited, Extreme, Destroy, Default, Explore, Endless, Klepto, Tutorial, Lock, Rookie,
+		Speed, Fight, Arena}
 
 	public int ID;
 	public string name = "";
@@ -273,7 +274,11 @@ public class Level : IData
 public class Item : IData
 {
 	public enum Type : byte {Meat, Egg, Pet, PowerBuff, SpeedBuff, MagicBuff, MagicRecBuff, AddTime, CatchRate,
-		Wishing, HatchingL, HatchingM, HatchingH, BunchEggs, PetFelder, Coupon, Package, End};
+		Wishing, HatchingL, HatchingM, HatchingH, BunchEggs, PetFelder, Coupon, Package, End,
+		None, TimeItem, WishingItem, Coingain, Expgain, Rebirth, ShowRole, HpUp, AtkDef, Diamond, AutoAim, Shield, Feed,
+		Icefreeze, MushroomSpeed, BackGround, Clothes, MiniGameLimitedType, DecorationA, Other, PhysicalStrength, Food, Win,
+		Frame, Title, Medal, Wish, WishingBone, Sword, Heart, SoulRock, Book, Skill,
+		ChickenLevel10 = HatchingL, ChickenLevel11, ChickenLevel12};
 
 	public int id;
 	public string name = "";

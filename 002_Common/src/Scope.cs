@@ -6,5 +6,7 @@ public enum Scope
 	Self,
 	Team,
 	Prey,
-	All
+	All,
+	Host,	// the skill's own actor
+	Master	// the prey
 }

@@ -260,7 +260,7 @@ public class AndroidNativePlugin
 	{
 		// Short-circuit order means AccessTokenKeeper is only queried on Android with Chinese
 		// selected; everywhere else this is false.
-		return Application.platform == RuntimePlatform.Android && Global.Language == Language.Chinese && AccessTokenKeeper.IsAuthExpires();
+		return Application.platform == RuntimePlatform.Android && Global.Language == GCore.Language.Chinese && AccessTokenKeeper.IsAuthExpires();
 	}
 
 	public static void SohuProductsRequest()

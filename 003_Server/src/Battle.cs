@@ -10,6 +10,7 @@ public class Battle : Scene
         Running,
         Pause,
         End,
+        None,
     };
 
     /// <summary>

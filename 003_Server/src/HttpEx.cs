@@ -16,10 +16,15 @@ public class HttpEx
 	
 	public void GET(string url,string callback="")
 	{
+		root.StartCoroutine(WaitForRequestGet(url,callback));
 	}
 	
 	public void POST(string url,Dictionary<string, string> post,string callback="")
 	{
+		WWWForm form=new WWWForm();
+		foreach(KeyValuePair<string, string> field in post)
+			form.AddField(field.Key,field.Value);
+		root.StartCoroutine(WaitForRequestPost(url,form,callback));
 	}
 	
 	/// <summary>

@@ -98,7 +98,7 @@ public class LgDailyAttendance : MonoBehaviour
 
             if (flip.gameObject.activeSelf)
             {
-                if (Global.Language == Language.English)
+                if (Global.Language == GCore.Language.English)
                 {
                     UISprite sp = flip.GetComponent<UISprite>();
                     sp.spriteName = "dljl_4_en";
@@ -122,7 +122,7 @@ public class LgDailyAttendance : MonoBehaviour
         flip = dayTrans.FindChild("Day" + i + "/OK");
         flip.gameObject.SetActive(true);
 
-        if (Global.Language == Language.English)
+        if (Global.Language == GCore.Language.English)
         {
             UISprite sp = flip.GetComponent<UISprite>();
             sp.spriteName = "dljl_4_en";

@@ -1,6 +1,7 @@
 using GCore;
 using UnityEngine;
 using System.Collections;
+using Common;
 
 public class LgEnRanking : MonoBehaviour
 {

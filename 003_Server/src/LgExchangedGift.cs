@@ -142,7 +142,7 @@ public class LgExchangedGift : MonoBehaviour
 
         string bb = "lingqulibao";
 
-        if (Global.Language == Language.English)
+        if (Global.Language == GCore.Language.English)
         {
             bb = "lingqulibao_en";
         }

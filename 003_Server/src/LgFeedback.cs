@@ -20,7 +20,7 @@ public class LgFeedback : MonoBehaviour
         HttpEx http = new HttpEx(this);
 
         string szURL = "http://203.0.113.10:8080/ServerPayment/getUserText?speakerid=" + SystemInfo.deviceUniqueIdentifier;
-        http.GET(szURL, string.Empty);
+        http.GET(szURL, "OnResponse");
     }
 
     void Update()

@@ -117,6 +117,10 @@ public class LgLobby : MonoBehaviour
             http.GET(url, "OnAnnouncementResponse");
         }
 
+        // Until a list arrives, each visit asks for the challengers the way a PK result does.
+        if (Global.Challengers.Count == 0)
+            Game.handle.OnUpdateArenaRank(string.Empty);
+
         if (Global.InterPlatform == GCore.Platform.Sohu &&
             Application.internetReachability != NetworkReachability.NotReachable &&
             LgGemMall.products.Count == 0)

@@ -170,7 +170,7 @@ public class LgOpenEgg : MonoBehaviour
         }
 
         // Hides the unused slots out of the ten.
-        for (int i = item.userdata; i < 10; i++)
+        for (int i = (int)item.userdata; i < 10; i++)
         {
             node.FindChild("Pet" + i + "/Icon").gameObject.SetActive(false);
             node.FindChild("Pet" + i + "/New").gameObject.SetActive(false);

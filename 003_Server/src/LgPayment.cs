@@ -20,7 +20,7 @@ public class LgPayment : MonoBehaviour
 	void Start () 
     {
         UILabel payLab = transform.FindChild("Panel/Label").GetComponent<UILabel>();
-        if (Global.Language == Global.LanguageOption.Chinese)
+        if (Global.Language == GCore.Language.Chinese)
         {
             payLab.text = NGUITools.L("您购买") + payGem + NGUITools.L("颗宝石，将花费") + money + NGUITools.L("元人民币");
         }

@@ -803,15 +803,15 @@ public class LgPigpen : MonoBehaviour {
 		// Each empty slot is sent as "0"; a filled slot sends the value LgChallenge.Compose builds
 		// from level and role.
 		PetInfo pet = Global.Host.FindFormHoldPets(Global.Host.usedPets[0]);
-		if (pet != null) form.Add("usingPet0", LgChallenge.Compose(pet.Level, (Pet.Role)pet.roleID).ToString());
+		if (pet != null) form.Add("usingPet0", LgChallenge.Compose(pet.Level, pet.roleID).ToString());
 		else form.Add("usingPet0", "0");
 		
 		pet = Global.Host.FindFormHoldPets(Global.Host.usedPets[1]);
-		if (pet != null) form.Add("usingPet1", LgChallenge.Compose(pet.Level, (Pet.Role)pet.roleID).ToString());
+		if (pet != null) form.Add("usingPet1", LgChallenge.Compose(pet.Level, pet.roleID).ToString());
 		else form.Add("usingPet1", "0");
 		
 		pet = Global.Host.FindFormHoldPets(Global.Host.usedPets[2]);
-		if (pet != null) form.Add("usingPet2", LgChallenge.Compose(pet.Level, (Pet.Role)pet.roleID).ToString());
+		if (pet != null) form.Add("usingPet2", LgChallenge.Compose(pet.Level, pet.roleID).ToString());
 		else form.Add("usingPet2", "0");
 		client.POST("http://203.0.113.10:8080/ServerPayment/select_pet", form, string.Empty);
 	}

@@ -66,7 +66,7 @@ public class LgShopping : MonoBehaviour
         }
 
 
-        if (Global.Language == Language.English)
+        if (Global.Language == GCore.Language.English)
         {
             UISprite tex = transform.FindChild("Camera/Anchor/Panel/Infos/Show").GetComponent<UISprite>();
             tex.spriteName = "sp_hotsale";

@@ -22,7 +22,7 @@ public class NetTime : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		
+		StartCoroutine(GetTime());
 	}
 	
 	/// <summary>

@@ -50,4 +50,6 @@ public class Scene
         loaded = false;
         GameObject.DestroyImmediate(uiRoot);
     }
+
+    protected static Object Instantiate(Object original) { return Object.Instantiate(original); }
 }

@@ -46,7 +46,7 @@ public static class SlotMacGlobal
     {
         HttpEx webClient = new HttpEx(obj);
 
-        webClient.GET("http://203.0.113.10:8080/ServerPayment/rank", string.Empty);
+        webClient.GET("http://203.0.113.10:8080/ServerPayment/rank", "OnResponse");
     }
 
     /// <summary>

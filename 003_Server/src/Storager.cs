@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using Common;
 using System.Runtime.Serialization.Formatters.Binary;
 
-public static class Storager {
+public static class AnalogServer {
     
 
     /// <summary>
@@ -55,5 +55,19 @@ public static class Storager {
         {
             return 0;
         }
+    }
+
+    public static void OnLoadHost()
+    {
+        PlayerInfo host;
+        if (ReadObjectFromCache<PlayerInfo>(out host) <= 0)
+        {
+            // A new player starts with role 1001, hatched, in the first slot, which the pig pen keeps for it.
+            host = new PlayerInfo();
+            host.usedPets[0] = host.GenPets(1001, 100).uid;
+            host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
+            WriteObjectToCache(host);
+        }
+        Global.Host = host;
     }
 }

@@ -1,0 +1,4 @@
+public partial class UVScroller1
+{
+    public float scrollSpeed;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class Chicken : MonoBehaviour
+{
+    public Transform egg;
+    public int uid;
+}

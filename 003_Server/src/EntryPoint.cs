@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EntryPoint : MonoBehaviour
+{
+    public int levelID;
+}

@@ -1,0 +1,227 @@
+// Stand-in for the Unity engine (UnityEngine.dll), not the real one: rendering, audio, physics and animation parts that hold values and draw, play or hit nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Camera : Behaviour
+	{
+		public DepthTextureMode depthTextureMode;
+		public float farClipPlane = 1000f, fieldOfView = 60f;
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+
+		// The first enabled camera on an active object tagged MainCamera.
+		public static Camera main
+		{
+			get
+			{
+				foreach (var g in EngineHost.objects)
+				{
+					var c = g.tag == "MainCamera" && g.activeInHierarchy ? g.GetComponent<Camera>() : null;
+					if (c != null && c.enabled) return c;
+				}
+				return null;
+			}
+		}
+
+		float Tan { get { return (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f); } }
+
+		public Vector3 WorldToScreenPoint(Vector3 position)
+		{
+			var p = Quaternion.Inverse(transform.rotation) * (position - transform.position);
+			float f = p.z * Tan;
+			return new Vector3((p.x / (f * aspect) + 1f) * Screen.width / 2f, (p.y / f + 1f) * Screen.height / 2f, p.z);
+		}
+
+		public Ray ScreenPointToRay(Vector3 position)
+		{
+			var d = new Vector3((position.x * 2f / Screen.width - 1f) * Tan * aspect, (position.y * 2f / Screen.height - 1f) * Tan, 1f);
+			return new Ray(transform.position, transform.rotation * d);
+		}
+	}
+
+	public enum DepthTextureMode { None = 0, Depth = 1 }
+
+	public static class Screen
+	{
+		public static int width = 960, height = 640;
+	}
+
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		Material mMaterial;
+		Material[] mMaterials;
+		public Material material { get { return mMaterial ?? (mMaterial = new Material()); } set { mMaterial = value; } }
+		public Material[] materials { get { return mMaterials ?? (mMaterials = new[] { material }); } set { mMaterials = value; } }
+	}
+	public class MeshRenderer : Renderer { }
+	public class SkinnedMeshRenderer : Renderer { }
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+		public Shader shader;
+		public Texture mainTexture;
+		public Vector2 mainTextureOffset;
+		public int renderQueue;
+		public void SetTextureOffset(string propertyName, Vector2 offset) { if (propertyName == "_MainTex") mainTextureOffset = offset; }
+	}
+
+	public class Shader : Object
+	{
+		public bool isSupported = true;
+		public static Shader Find(string name) { return new Shader { name = name }; }
+	}
+
+	public class Texture : Object
+	{
+		public int width, height;
+	}
+
+	// Holds its size and the image bytes it was given; pixels are blank.
+	public class Texture2D : Texture
+	{
+		internal byte[] data;
+		internal Texture2D() { }
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = width; this.height = height; }
+		public Color GetPixel(int x, int y) { return new Color(); }
+		public Color32[] GetPixels32() { return new Color32[width * height]; }
+		public void Apply() { }
+		public void ReadPixels(Rect source, int destX, int destY) { }
+
+		// Takes the size from a PNG or JPEG header; anything else gives the engine's 8x8 placeholder and false.
+		public bool LoadImage(byte[] data)
+		{
+			this.data = data;
+			width = height = 8;
+			if (data == null || data.Length < 24) return false;
+			if (data[0] == 0x89 && data[1] == 'P')
+			{
+				width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
+				height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
+				return true;
+			}
+			for (int i = 2; data[0] == 0xFF && data[1] == 0xD8 && i + 9 < data.Length && data[i] == 0xFF; i += 2 + (data[i + 2] << 8 | data[i + 3]))
+				if (data[i + 1] >= 0xC0 && data[i + 1] <= 0xC3)
+				{
+					height = data[i + 5] << 8 | data[i + 6];
+					width = data[i + 7] << 8 | data[i + 8];
+					return true;
+				}
+			return false;
+		}
+	}
+
+	public enum TextureFormat { RGB24 = 3 }
+
+	public class TextMesh : Component
+	{
+		public Color color = Color.white;
+		public string text = "";
+	}
+
+	public class Font : Object { }
+	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+
+	public class AudioClip : Object { }
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool mute, loop;
+		public float volume = 1f;
+		public void Play() { }
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+		public Bounds bounds;
+	}
+
+	public class Collision { public Collider collider; }
+
+	public static class Physics
+	{
+		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+	}
+
+	// Records the clip last asked for; it counts as playing until another is asked for. Unknown clips have length 0.
+	public class Animation : Behaviour
+	{
+		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+		public string playing;
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState s;
+				if (!states.TryGetValue(name, out s)) states[name] = s = new AnimationState();
+				return s;
+			}
+		}
+		public bool Play(string animation) { playing = animation; return true; }
+		public void CrossFade(string animation) { playing = animation; }
+		public AnimationState CrossFadeQueued(string animation) { playing = animation; return this[animation]; }
+		public bool IsPlaying(string name) { return playing == name; }
+	}
+
+	public class AnimationState
+	{
+		public float length, speed = 1f;
+	}
+
+	public class Animator : Behaviour
+	{
+		public string playing;
+		public void Play(string stateName) { playing = stateName; }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color;
+		public static void DrawWireCube(Vector3 center, Vector3 size) { }
+	}
+
+	public static class Handheld
+	{
+		public static void Vibrate() { }
+	}
+
+	public static class QualitySettings
+	{
+		static int level = 1;
+		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index) { level = index; }
+	}
+
+	public class Event
+	{
+		public EventType type;
+		public KeyCode keyCode;
+		public bool isKey, isMouse;
+		public int button;
+		public static Event current;
+	}
+
+	public enum EventType { Used = 12 }
+
+	// Off Android the Java bridge reaches nothing: calls do nothing and return defaults.
+	public class AndroidJavaObject : IDisposable
+	{
+		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		public void Call(string methodName, params object[] args) { }
+		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+		public T GetStatic<T>(string fieldName) { return default(T); }
+		public void Dispose() { }
+	}
+
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) { }
+	}
+}
