@@ -32,6 +32,7 @@ public abstract class GameTest : IDisposable
 		Global.Host = null;
 		Global.Challengers.Clear();
 		Global.ArenaRank.Clear();
+		Global.Announcement = string.Empty;
 		NetTime.Code = 0;
 		RookieGuide.Init();
 	}
@@ -44,7 +45,7 @@ public abstract class GameTest : IDisposable
 		root.AddComponent<Story>();
 		root.AddComponent<ThirdPartyPlugin>();
 		root.AddComponent<NetTime>();
-		RunUntil(() => Screen("Login") && NetTime.Code != 0);
+		RunUntil(() => Screen("Login") && Global.Host != null && NetTime.Code != 0);
 	}
 
 	protected bool Screen(string scene)
@@ -76,13 +77,21 @@ public abstract class GameTest : IDisposable
 	// Runs frames until the condition holds, giving background requests real time to answer.
 	protected void RunUntil(Func<bool> condition, float seconds = 20f)
 	{
-		for (float t = 0; !condition(); t += Step)
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition())
 		{
-			if (t > seconds)
+			if (clock.Elapsed.TotalSeconds > seconds)
 				throw new TimeoutException("condition not met; errors: " + string.Join("\n", EngineHost.Errors));
 			Frame();
 			Thread.Sleep(1);
 		}
+	}
+
+	// Runs frames for the given real time, as a player waiting.
+	protected void Wait(float seconds)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		RunUntil(() => clock.Elapsed.TotalSeconds >= seconds);
 	}
 
 	protected GameObject Find(string path)

@@ -61,6 +61,7 @@ public class CupMakers : MonoBehaviour
 		yield return new WaitForEndOfFrame();
 		
 		LgLoading.Hide();
+		Game.CurrentScene.uiRoot = gameObject;
 
 		if (AssetLoader.Instance == null)  
 		{

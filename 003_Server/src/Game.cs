@@ -110,7 +110,7 @@ public class Game : MonoBehaviour
         {
             if (LgMessageBox.Visible)
                 LgMessageBox.Hide();
-            else if (activeScene == "Shop" || activeScene == "PetBox" || activeScene == "Award" || activeScene == "Battle" || activeScene == "Ranking" || activeScene == "SlotMac")
+            else if (activeScene == "Shop" || activeScene == "Pigpen" || activeScene == "Award" || activeScene == "Battle" || activeScene == "Ranking" || activeScene == "SlotMac")
                 ChangeScene("Lobby");
             else if (activeScene == "Lobby" || activeScene == "Setting" || activeScene == "Help" || activeScene == "Feedback")
                 ChangeScene("Login");

@@ -801,15 +801,14 @@ public class LgBattle : MonoBehaviour
     	while (itor.MoveNext())
     	{
 			Actor actor = itor.Current;
-			// The creature runs off; each pet plays the animation the opposite of the outcome, as
-			// the code stands.
+			// The creature runs off; each pet plays the outcome's animation.
 			if(actor.uid == 3)
 			{
 				actor.ai.ChangeBehavior(AI.Behavior.Running);
 			}
 			else
 			{
-        		actor.ai.ChangeBehavior(win ? AI.Behavior.Lost : AI.Behavior.Win);
+        		actor.ai.ChangeBehavior(win ? AI.Behavior.Win : AI.Behavior.Lost);
 			}
     	}
 		Game.ShowAds();

@@ -20,6 +20,12 @@ public class LgGemMall : MonoBehaviour
         transform.FindChild("Camera/Anchor/Panel/Products").GetComponent<UILabel>().text = text;
     }
 
+    // A pack button's name ends in its gems, e.g. Pack20.
+    void OnBuy(GameObject pack)
+    {
+        LgPayment.Buy(int.Parse(pack.name.Substring(4)));
+    }
+
     public static void UpdateGem()
     {
         if (Game.CurrentScene.uiRoot != null)

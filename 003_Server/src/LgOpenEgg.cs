@@ -113,9 +113,7 @@ public class LgOpenEgg : MonoBehaviour
                 // do (27 in 100), and every other draw falls through to meat.
                 if (Random.Range(0, 100) > 72||temp[0].ID==1003)
                 {
-                    // The upper bound is exclusive, so the last candidate is never chosen and a
-                    // single-entry list always picks index 0.
-                    int index = Random.Range(0, temp.Count - 1);
+                    int index = Random.Range(0, temp.Count);
 
                     if (addExp.ContainsKey(temp[index].ID))
                     {

@@ -65,6 +65,7 @@ public class LgPayment : MonoBehaviour
             return;
         }
         payTimespace = 0;
+        Pay();
     }
 
     private void CloseOKWindow()
@@ -74,8 +75,13 @@ public class LgPayment : MonoBehaviour
     }
 
 
+    // Opens the payment window for at least diamond gems, at ten gems a yuan in the even-yuan steps
+    // of Pay's billing codes: e.g. 50 gems cost 6 yuan and buy 60.
     public static void Buy(int diamond)
     {
+        money = Mathf.Max(2, (diamond + 19) / 20 * 2);
+        payGem = money * 10;
+        Game.OpenUI("Payment_UI");
     }
 
 

@@ -260,7 +260,7 @@ public class LgPetIntro : MonoBehaviour
             {
 
                 LgShopping.selectTab = 2;
-                LgShopping.selectTab0Ware = 0;
+                LgShopping.selectTab2Ware = 0;
                 Game.ChangeScene("Shop", 0f, true);
 
                 return; //肉量不达，需先获得肉材料.
@@ -313,7 +313,7 @@ public class LgPetIntro : MonoBehaviour
     void OnOKToShopping()
     {
         LgShopping.selectTab = 0;
-        LgShopping.selectTab1Ware = 1;
+        LgShopping.selectTab0Ware = 1;
 
         Game.ChangeScene("Shop", 0f, true);
     }

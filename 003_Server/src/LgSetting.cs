@@ -56,7 +56,7 @@ public class LgSetting : MonoBehaviour
 	
 	void OnDelOK()
 	{
-		ES2.Delete("__THE_CROODS_GAME__");//player data
+		ES2.Delete("_THE_CROODS_");//player data
 		ES2.Delete("__THE_CROODS_GAME___GEM");//gem data
 		
 		PlayerPrefs.DeleteKey("__THE_CROODS_GAME__Story");//story

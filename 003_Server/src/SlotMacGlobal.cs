@@ -16,7 +16,7 @@ public static class SlotMacGlobal
 
     public static Makers makers = new Makers();
 
-    public static Record record = new Record();
+    public static Record record;
 
     public static List<Gambler> gamblers = new List<Gambler>();
 

@@ -56,9 +56,12 @@ public class GameServer
 		{
 			HttpListenerContext c;
 			try { c = listener.GetContext(); } catch (Exception) { return; }
-			string reply = Answer(c.Request);
+			string reply;
+			int status = 200;
+			try { reply = Answer(c.Request); }
+			catch (Exception e) { Console.Error.WriteLine(c.Request.Url + " " + e.Message); reply = null; status = 500; }
 			byte[] body = Encoding.UTF8.GetBytes(reply == null ? "" : Uri.EscapeDataString(reply));
-			c.Response.StatusCode = reply == null ? 404 : 200;
+			c.Response.StatusCode = reply == null ? Math.Max(status, 404) : 200;
 			c.Response.ContentType = "text/plain; charset=utf-8";
 			c.Response.OutputStream.Write(body, 0, body.Length);
 			c.Response.Close();
@@ -102,7 +105,7 @@ public class GameServer
 				if (r.HttpMethod != "POST")
 				{
 					reply = me.Rank + "$" + me.Beaten + "$" + me.Challenger + "$" + me.Name + "|" + string.Join(";",
-						players.Where(p => p.Value.Rank > 0 && p.Value.Rank < me.Rank).OrderByDescending(p => p.Value.Rank).Take(5).Select(p => Entry(p.Key, p.Value)));
+						players.Where(p => Team(p.Value) && p.Value.Rank < me.Rank).OrderByDescending(p => p.Value.Rank).Take(5).Select(p => Entry(p.Key, p.Value)));
 					break;
 				}
 				me.Country = A("country");
@@ -116,7 +119,7 @@ public class GameServer
 					t.Challenger = me.Name;
 					if (novaDay != today || climb > novaCount) { novaDay = today; novaName = me.Name; novaCount = climb; }
 				}
-				reply = string.Join(";", players.Where(p => p.Value.Rank > 0).OrderBy(p => p.Value.Rank).Select(p => Entry(p.Key, p.Value)));
+				reply = string.Join(";", players.Where(p => Team(p.Value)).OrderBy(p => p.Value.Rank).Select(p => Entry(p.Key, p.Value)));
 				break;
 			case "/ServerPayment/verify": return "0";
 			case "/ServerPayment/shareaward": case "/ServerPayment/cypaymobile": case "/ServerPayment/mmiap": break;
@@ -138,6 +141,9 @@ public class GameServer
 		if (p.Rank == 0) p.Rank = players.Values.Max(x => x.Rank) + 1;
 		return p;
 	}
+
+	// Only players who sent their team (select_pet or a PK result) are shown to others.
+	static bool Team(Player p) => p.Rank > 0 && p.Pets[0] != "0";
 
 	string Ranks(Func<Player, int> score) => string.Join("|", players.Where(p => score(p.Value) >= 0).OrderByDescending(p => score(p.Value))
 		.Select(p => p.Key + ";" + p.Value.Name + ";" + score(p.Value)));

@@ -110,8 +110,8 @@ namespace UnityEngine
 		internal override void Kill()
 		{
 			if (destroyed) return;
-			foreach (var t in transform.children.ToArray()) t.go.Kill();
 			foreach (var c in comps.ToArray()) c.Kill();
+			foreach (var t in transform.children.ToArray()) t.go.Kill();
 			destroyed = true;
 			transform.SetParent(null);
 			EngineHost.objects.Remove(this);

@@ -149,6 +149,14 @@ namespace UnityEngine
 				}
 				return o;
 			}
+			// A plain serializable class: field:value,field:value.
+			if (t.IsClass)
+			{
+				var c = Activator.CreateInstance(t);
+				foreach (var a in s.Split(',').Select(x => x.Split(':')))
+					t.GetField(a[0].Trim()).SetValue(c, Convert(a[1].Trim(), t.GetField(a[0].Trim()).FieldType, root));
+				return c;
+			}
 			var n = s.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
 			if (t == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
 			if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);

@@ -27,6 +27,8 @@ namespace UnityEngine
 				{
 					var req = (HttpWebRequest)WebRequest.Create(url);
 					req.Proxy = null;
+					req.KeepAlive = false;
+					req.ServicePoint.Expect100Continue = false;
 					if (form != null)
 					{
 						var data = form.data;

@@ -70,7 +70,7 @@ namespace Server.SlotMac
 				odd = Matrix.get(hittedId).odds;
 				winnings = odd * bet;
 				
-				if (pool.getAmount(false) <= winnings)
+				if (pool.getAmount(true) <= winnings)
 				{
 					hittedId = 0;
 				}
@@ -110,7 +110,7 @@ namespace Server.SlotMac
 				pool.push(bet);
 			}
 			
-			SlotMacGlobal.record.addBet(bet, winnings);
+			SlotMacGlobal.record.addBet(bet, result.winnings);
 			return(result);
 		}
 		

@@ -173,7 +173,7 @@ namespace Server.SlotMac
 					else
 					{
 						int id = randInt(101, 108);
-						while(isRepeat(elements, r, c, id)) 
+						while(id == hittedId || isRepeat(elements, r, c, id)) 
 						{
 							id = randInt(101, 108);
 						}

@@ -1,0 +1,346 @@
+using System;
+using System.Linq;
+using Common;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests : GameTest
+{
+	const string Panel = "Battle_UI/Camera/Anchor/Panel/";
+	const string Menu = "Battle_UI/Camera/Anchor/Menu/background/";
+	const string Box = "Battle_UI/Camera/Anchor/MessageBox/Sprite/";
+	const string Award = "Award_UI/Camera/Anchor/";
+
+	// A battle left paused keeps its time scale in a static of Battle.
+	public BattleTests()
+	{
+		Battle.TimeScale = 1;
+	}
+
+	// What a level scene holds once it has loaded: start places on the ground (a tube of radius
+	// 6.228 around the x axis), the pets behind the prey; the camera's control; the generators.
+	protected override void BuildLevel(string name)
+	{
+		base.BuildLevel(name);
+		if (name != "game")
+			return;
+		var cache = new GameObject("BattleResCache").AddComponent<BattleResCache>();
+		cache.ogrePos = Place(0);
+		cache.startingPos = new[] { Place(-20), Place(-25), Place(-30) };
+		GameObject.Find("Main Camera").AddComponent<CamControl>();
+		var root = new GameObject("SceneRoot");
+		root.AddComponent<ObstacleGenerator>();
+		root.AddComponent<NaturalGenerator>();
+	}
+
+	static Transform Place(float angle)
+	{
+		var t = new GameObject("place").transform;
+		t.rotation = Quaternion.AngleAxis(angle, Vector3.right);
+		t.position = t.rotation * new Vector3(0, 6.228f, 0);
+		return t;
+	}
+
+	// A player who passed level 1 (changed by setup and saved) goes from the title screen to the
+	// lobby and enters the level through its entry box, as a tap on the map opens it.
+	LgBattle Enter(int level, Action<PlayerInfo> setup = null)
+	{
+		Boot();
+		Global.Host.passScenes.Add(new LevelInfo { levelID = 1, star = 1 });
+		setup?.Invoke(Global.Host);
+		AnalogServer.WriteObjectToCache(Global.Host);
+		Tap("Login_UI/Camera/Anchor/Panel/Start");
+		RunUntil(() => Screen("Lobby"));
+		LgLobby.ShowEnterBox(level);
+		Assert.Equal(AssetLoader.Instance.levels[level - 1].name, Label("Lobby_UI/Camera/Anchor/EnterBox/background/LevelId"));
+		Tap("Lobby_UI/Camera/Anchor/EnterBox/background/OK");
+		RunUntil(() => Screen("Battle"));
+		return Find("Battle_UI").GetComponent<LgBattle>();
+	}
+
+	void Running()
+	{
+		RunUntil(() => Battle.CurrentPhase == Battle.Phase.Running, 5);
+	}
+
+	// Hits the prey as a strike does until it dies.
+	static void Kill()
+	{
+		var prey = ActorManager.Get(3);
+		while (!prey.IsDead)
+			prey.SendMessage("OnHitted", ActorManager.Get(0).normlSkill);
+	}
+
+	// The lobby, which opens the day's attendance on its own once its guide is passed.
+	bool Lobby()
+	{
+		return Screen("Lobby") || Screen("DailyAttendance");
+	}
+
+	static PlayerInfo Saved()
+	{
+		PlayerInfo p;
+		AnalogServer.ReadObjectFromCache(out p);
+		return p;
+	}
+
+	// The item bar's slot that holds an item.
+	string Slot(int item)
+	{
+		return Panel + "Items/" + Find(Panel + "Items").transform.Cast<Transform>()
+			.First(t => (int)t.GetComponent<UserData>().param["id"] == item).name;
+	}
+
+	[Fact]
+	public void APlayerEntersALevelFromTheLobbyAndWinsItWithStarsAndPrizesSaved()
+	{
+		Enter(2, p => p.AddItem(109, 1));
+		Assert.NotNull(Find(Panel + "Countdown"));
+		Assert.Null(Find(Panel + "Items"));
+		Assert.Equal(97, Saved().holdPets[0].hunger);
+		Running();
+		Assert.Null(Find(Panel + "Countdown"));
+
+		RunUntil(() => LgBattle.playerCurMP >= 30, 5);
+		float mp = LgBattle.playerCurMP;
+		Tap(Panel + "Skill/sk_2");
+		Assert.InRange(LgBattle.playerCurMP, mp - 30, mp - 25);
+		var prey = ActorManager.Get(3);
+		Assert.Equal(50, prey.CurHP);
+		Assert.Equal(50f / 60f, Find(Panel + "HP").GetComponent<UISlider>().value, 3);
+
+		Tap(Slot(109));
+		Assert.True(prey.IsDead);
+		Assert.Equal(AI.Behavior.Win, ActorManager.Get(0).ai.CurrentBehavior);
+		var saved = Saved();
+		Assert.Equal(3, saved.passScenes.Single(l => l.levelID == 2).star);
+		Assert.Equal(1, saved.coupon);
+		Assert.InRange(saved.hasMeatCount, 2, 5);
+		bool caught = Global.LastLevel.ogreID == 1005;
+		Assert.Equal(caught, saved.holdPets.Any(p => p.roleID == 1005));
+		Assert.Null(saved.FindItem(109));
+		Assert.Equal(1, saved.combatRecord.Single(c => c.levelId == 2).victoryCount);
+
+		RunUntil(() => Screen("Award"));
+		Assert.NotNull(Find(Award + "Panel/Win/Star_2"));
+		Assert.Equal(saved.hasMeatCount.ToString(), Label(Award + "Panel/Win/Prize/Label"));
+		Assert.Equal("1", Label(Award + "Panel/Win/Coupon/Label"));
+		Assert.Equal(caught, Find(Award + "Panel/Win/Ogre") != null);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void PauseAndTheMenuStopTheClockSetSoundAndMusicAndRestartOrLeave()
+	{
+		var battle = Enter(2);
+		Running();
+		Tap(Panel + "Function/Toggle");
+		Assert.NotNull(Find(Panel + "PausePanel"));
+		float timer = battle.timer;
+		Run(1);
+		Assert.Equal(timer, battle.timer);
+		Tap(Panel + "Function/Toggle");
+		Assert.Null(Find(Panel + "PausePanel"));
+		Assert.True(battle.timer < timer - 0.9f);
+
+		Tap(Panel + "Function/Mute");
+		Assert.Equal(0f, NGUITools.SoundVolume);
+		Tap(Panel + "Function/Mute");
+		Assert.Equal(1f, NGUITools.SoundVolume);
+
+		Tap(Panel + "Function/Menu");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.NotNull(Find(Menu + "MuteSound/Background"));
+		Tap(Menu + "MuteSound");
+		Assert.NotNull(Find(Menu + "MuteSound/Checkmark"));
+		Assert.Null(Find(Menu + "MuteSound/Background"));
+		Tap(Menu + "Continue");
+		Assert.Null(Find("Battle_UI/Camera/Anchor/Menu"));
+		Assert.Equal(1f, Time.timeScale);
+		Tap(Panel + "Function/Menu");
+		Assert.NotNull(Find(Menu + "MuteSound/Checkmark"));
+		Assert.NotNull(Find(Menu + "MuteMusic/Background"));
+		Tap(Menu + "MuteMusic");
+		Assert.NotNull(Find(Menu + "MuteMusic/Checkmark"));
+
+		// The harness builds a level's objects only when the loaded level's name changes.
+		Application.loadedLevelName = "";
+		Run(Step);
+		Tap(Menu + "Restart");
+		RunUntil(() => Screen("Battle"));
+		Assert.NotSame(battle, Find("Battle_UI").GetComponent<LgBattle>());
+		Assert.Equal(94, Saved().holdPets[0].hunger);
+		Tap(Panel + "Function/Menu");
+		Tap(Menu + "Home");
+		RunUntil(Lobby);
+		Assert.Empty(Saved().combatRecord);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void SkillSlotsItemsAndBirdsGiveAndCostGemsAndItems()
+	{
+		var battle = Enter(2, p =>
+		{
+			p.usedPets[1] = p.GenPets(1004, 100).uid;
+			p.usedPets[2] = p.GenPets(1002, 100).uid;
+			p.gem = 60;
+			p.AddItem(108, 2);
+		});
+		Running();
+		// Short of MP the skill does nothing.
+		Tap(Panel + "Skill/sk_2");
+		Assert.Equal(60, ActorManager.Get(3).CurHP);
+		Assert.True(LgBattle.playerCurMP > 0);
+
+		// The first skill slot costs 50 gems, the second 100.
+		Assert.NotNull(Find(Panel + "Skill/sk_1/lock"));
+		Tap(Panel + "Skill/sk_1");
+		Assert.Equal(Battle.Phase.Pause, Battle.CurrentPhase);
+		Assert.Contains("50", Label(Box + "Label"));
+		Tap(Box + "OK");
+		Assert.Null(Find(Panel + "Skill/sk_1/lock"));
+		Assert.Equal(10, Saved().gem);
+		Assert.Equal(1, Saved().skillSlot[0]);
+		Assert.Equal(Battle.Phase.Running, Battle.CurrentPhase);
+		Tap(Panel + "Skill/sk_3");
+		Assert.Contains("100", Label(Box + "Label"));
+		Tap(Box + "Cancel");
+		Assert.NotNull(Find(Panel + "Skill/sk_3/lock"));
+		Assert.Equal(Battle.Phase.Running, Battle.CurrentPhase);
+
+		// A time potion adds 20 s, then cools down for 10 s.
+		float timer = battle.timer;
+		Tap(Slot(108));
+		Assert.InRange(battle.timer, timer + 19, timer + 20);
+		Assert.Equal(1, Saved().FindItem(108).count);
+		Assert.Equal("1", Label(Slot(108) + "/Sprite/Label"));
+		Tap(Slot(108));
+		Assert.Equal(1, Saved().FindItem(108).count);
+		Run(8.5f);
+		Tap(Slot(108));
+		Assert.Null(Saved().FindItem(108));
+
+		// One bought with gems; short of gems, the payment answers unpaid.
+		Tap(Slot(113));
+		Tap(Box + "OK");
+		Assert.Equal(5, Saved().gem);
+		Assert.Equal("1", Label(Slot(113) + "/Sprite/Label"));
+		Tap(Slot(109));
+		Tap(Box + "OK");
+		Assert.Contains("钻石不足", Label(Box + "Label"));
+		Tap(Box + "OK");
+		Tap("Battle_UI/Camera/Anchor/Payment_UI/Panel/OK");
+		Assert.Null(Find("Battle_UI/Camera/Anchor/Payment_UI"));
+		Assert.Equal(Battle.Phase.Running, Battle.CurrentPhase);
+		Assert.Equal(5, Saved().gem);
+		Assert.Null(Saved().FindItem(109));
+
+		// A caught bird gives the item it carries.
+		var bird = NaturalGenerator.SpawnAnimal();
+		Run(0.1f);
+		int item = bird.carryItem, count = Saved().FindItem(item)?.count ?? 0;
+		bird.WasArrested();
+		Assert.Equal(count + 1, Saved().FindItem(item).count);
+		Assert.Equal((count + 1).ToString(), Label(Slot(item) + "/Sprite/Label"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void AnEndlessLevelStartsAStrongerRoundForEachPreyAndPaysTheRoundsOnLeaving()
+	{
+		var battle = Enter(28);
+		Running();
+		var prey = ActorManager.Get(3);
+		Kill();
+		Run(0.2f);
+		var next = ActorManager.Get(3);
+		Assert.NotSame(prey, next);
+		Assert.Equal(AssetLoader.Instance.roles[next.property.ID].blood + 20, next.CurHP);
+		Assert.InRange(battle.timer, 55, 56);
+		Assert.True(next.God);
+		Run(2);
+		Assert.False(next.God);
+		int meat = int.Parse(Label(Panel + "Buffs/Item0/Sprite/Label"));
+		Assert.InRange(meat, 2, 4);
+
+		Tap(Panel + "Function/Menu");
+		Tap(Menu + "Home");
+		RunUntil(() => Screen("Award"));
+		var saved = Saved();
+		Assert.Equal(meat, saved.hasMeatCount);
+		Assert.DoesNotContain(saved.passScenes, l => l.levelID == 28);
+		Assert.NotNull(Find(Award + "Panel/Win/Star_0"));
+		Assert.Null(Find(Award + "Panel/Win/Star_1"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	// Stars: under the level's threeStarTime 3, 5 s more 2, else 1; one or two collisions take one
+	// away, three or more two, but a win keeps one.
+	[Fact]
+	public void AWinsStarsComeFromTheTimeUsedAndTheCollisions()
+	{
+		var battle = Enter(2);
+		foreach (var c in new[] { new[] { 32, 0, 2 }, new[] { 10, 2, 2 }, new[] { 40, 0, 1 }, new[] { 10, 3, 1 } })
+		{
+			battle.timer = 60 - c[0];
+			LgBattle.playerCollisions = c[1];
+			Kill();
+			Assert.Equal(c[2], Saved().passScenes.Single(l => l.levelID == Global.WillEnter).star);
+			RunUntil(() => Screen("Award"));
+			Assert.Equal(c[2] > 1, Find(Award + "Panel/Win/Star_1") != null);
+			Assert.Null(Find(Award + "Panel/Win/Star_2"));
+			Assert.Null(Find(Award + "Panel/Win/Coupon"));
+			Assert.Null(Find(Award + "Panel/Win/Ogre"));
+			if (c[2] == 1)
+				break;
+			Tap(Award + "Panel/Win/Function/Next");
+			RunUntil(() => Screen("Battle"));
+			battle = Find("Battle_UI").GetComponent<LgBattle>();
+		}
+		Assert.Equal(0, Saved().coupon);
+		Tap(Award + "Panel/Win/Function/WeiboBtnw");
+		Assert.Equal("请先登录微博", Label(Award + "MessageBox/Sprite/Label"));
+		Tap(Award + "MessageBox/Sprite/OkAndCancel");
+		Tap(Award + "Panel/Win/Function/Close");
+		RunUntil(Lobby);
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void TheAwardScreenSharesWithANameAndGoesOnToTheNextLevelOrAgain()
+	{
+		Enter(2, p => p.AddItem(109, 1));
+		Global.Language = GCore.Language.English;
+		Running();
+		Tap(Slot(109));
+		RunUntil(() => Screen("Award"));
+		Assert.Null(Find(Award + "Panel/Win/Function/WeiboBtnw"));
+		Run(0.1f);
+		Find(Award + "SharePanel/Input").GetComponent<UIInput>().value = "Bo b!";
+		Tap(Award + "SharePanel/OK");
+		Assert.Equal("Bob", Saved().username);
+		Assert.Null(Find(Award + "SharePanel"));
+
+		Tap(Award + "Panel/Win/Function/Next");
+		RunUntil(() => Screen("Battle"));
+		Assert.Equal(3, Global.WillEnter);
+		var battle = Find("Battle_UI").GetComponent<LgBattle>();
+		Running();
+		battle.timer = 2;
+		Run(0.1f);
+		Assert.Equal(Battle.Phase.Pause, Battle.CurrentPhase);
+		Tap(Box + "Cancel");
+		RunUntil(() => Screen("Award"));
+		Assert.NotNull(Find(Award + "Panel/Lose"));
+		Assert.Null(Find(Award + "Panel/Win"));
+		var saved = Saved();
+		Assert.DoesNotContain(saved.passScenes, l => l.levelID == 3);
+		Assert.Equal(1, saved.combatRecord.Single(c => c.levelId == 3).failedCount);
+
+		Tap(Award + "Panel/Lose/Function/Again");
+		RunUntil(() => Screen("Battle"));
+		Assert.Equal(3, Global.WillEnter);
+		Assert.Empty(EngineHost.Errors);
+	}
+}
