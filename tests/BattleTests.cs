@@ -11,12 +11,6 @@ public class BattleTests : GameTest
 	const string Box = "Battle_UI/Camera/Anchor/MessageBox/Sprite/";
 	const string Award = "Award_UI/Camera/Anchor/";
 
-	// A battle left paused keeps its time scale in a static of Battle.
-	public BattleTests()
-	{
-		Battle.TimeScale = 1;
-	}
-
 	// What a level scene holds once it has loaded: start places on the ground (a tube of radius
 	// 6.228 around the x axis), the pets behind the prey; the camera's control; the generators.
 	protected override void BuildLevel(string name)
@@ -148,24 +142,27 @@ public class BattleTests : GameTest
 		Tap(Panel + "Function/Mute");
 		Assert.Equal(1f, NGUITools.SoundVolume);
 
+		// The menu's toggles keep their state (kept by Global).
 		Tap(Panel + "Function/Menu");
 		Assert.Equal(0f, Time.timeScale);
-		Assert.NotNull(Find(Menu + "MuteSound/Background"));
+		var sound = Find(Menu + "MuteSound").GetComponent<UIToggle>();
+		bool on = sound.value;
 		Tap(Menu + "MuteSound");
-		Assert.NotNull(Find(Menu + "MuteSound/Checkmark"));
-		Assert.Null(Find(Menu + "MuteSound/Background"));
+		Assert.Equal(!on, sound.value);
+		Assert.Equal(!on, Find(Menu + "MuteSound/Checkmark") != null);
 		Tap(Menu + "Continue");
 		Assert.Null(Find("Battle_UI/Camera/Anchor/Menu"));
 		Assert.Equal(1f, Time.timeScale);
 		Tap(Panel + "Function/Menu");
-		Assert.NotNull(Find(Menu + "MuteSound/Checkmark"));
-		Assert.NotNull(Find(Menu + "MuteMusic/Background"));
+		Assert.Equal(!on, sound.value);
+		var music = Find(Menu + "MuteMusic").GetComponent<UIToggle>();
+		on = music.value;
 		Tap(Menu + "MuteMusic");
-		Assert.NotNull(Find(Menu + "MuteMusic/Checkmark"));
+		Assert.Equal(!on, music.value);
+		Tap(Menu + "MuteMusic");
+		Tap(Menu + "MuteSound");
+		Assert.Equal(on, music.value);
 
-		// The harness builds a level's objects only when the loaded level's name changes.
-		Application.loadedLevelName = "";
-		Run(Step);
 		Tap(Menu + "Restart");
 		RunUntil(() => Screen("Battle"));
 		Assert.NotSame(battle, Find("Battle_UI").GetComponent<LgBattle>());

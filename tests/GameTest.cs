@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
@@ -34,6 +35,9 @@ public abstract class GameTest : IDisposable
 		Global.ArenaRank.Clear();
 		Global.Announcement = string.Empty;
 		NetTime.Code = 0;
+		Battle.TimeScale = 1;
+		foreach (var name in new[] { "muteSound", "muteMusic" })
+			typeof(Global).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
 		RookieGuide.Init();
 	}
 
@@ -59,8 +63,9 @@ public abstract class GameTest : IDisposable
 			Frame();
 	}
 
-	// One frame; right after a level loads, the test builds the objects its engine scene would hold.
-	string level = "";
+	// One frame; right after a level loads (a new Main Camera), the test builds the objects its engine
+	// scene would hold.
+	Camera levelCamera;
 	protected virtual void BuildLevel(string name)
 	{
 		if (name == "lobby")
@@ -70,8 +75,8 @@ public abstract class GameTest : IDisposable
 	void Frame()
 	{
 		EngineHost.Frame(Step);
-		if (Application.loadedLevelName != level)
-			BuildLevel(level = Application.loadedLevelName);
+		if (Camera.main != levelCamera && (levelCamera = Camera.main) != null)
+			BuildLevel(Application.loadedLevelName);
 	}
 
 	// Runs frames until the condition holds, giving background requests real time to answer.

@@ -119,7 +119,7 @@ public class ScreenTests : GameTest
 		Tap("Lobby_UI/Camera/Anchor/MessageBox/Sprite/OkAndCancel");
 		Assert.False(LgMessageBox.Visible);
 		// The back key closes an open box before it leaves the screen.
-		Tap(Lobby + "PkBtn");
+		Tap(Lobby + "RightBar/Item0");
 		Assert.True(LgMessageBox.Visible);
 		EngineHost.PressKey(KeyCode.Escape);
 		Run(0.5f);

@@ -222,12 +222,7 @@ public static class NGUITools
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		var go = (GameObject)Object.Instantiate(prefab);
-		var t = go.transform;
-		t.parent = parent.transform;
-		t.localPosition = Vector3.zero;
-		t.localRotation = Quaternion.identity;
-		t.localScale = Vector3.one;
-		go.layer = parent.layer;
+		Helper.AddChild(parent, go);
 		return go;
 	}
 

@@ -110,8 +110,10 @@ namespace UnityEngine
 		internal override void Kill()
 		{
 			if (destroyed) return;
-			foreach (var c in comps.ToArray()) c.Kill();
+			// Scripts go first, their children still in place, as in the engine.
+			foreach (var c in comps.ToArray()) if ((object)c != transform) c.Kill();
 			foreach (var t in transform.children.ToArray()) t.go.Kill();
+			transform.Kill();
 			destroyed = true;
 			transform.SetParent(null);
 			EngineHost.objects.Remove(this);
