@@ -67,13 +67,13 @@ static class Host
 		}
 	}
 
-	// Runs frames for the given game time, leaving the background requests time to answer.
+	// Runs frames in real time, as the engine would.
 	static void Run(float seconds)
 	{
 		for (float t = 0; t < seconds && !EngineHost.QuitRequested; t += Step)
 		{
 			EngineHost.Frame(Step);
-			Thread.Sleep(2);
+			Thread.Sleep((int)(Step * 1000));
 		}
 	}
 
@@ -90,7 +90,7 @@ static class Host
 	static string ShowScreen()
 	{
 		var sb = new StringBuilder("--- " + Game.CurrentSceneName + " ---\n");
-		foreach (var go in EngineHost.Roots.Where(g => g.activeSelf && g.GetComponentsInChildren<UIWidget>().Length > 0).ToList())
+		foreach (var go in EngineHost.Roots.Where(g => g.activeSelf && (g.transform.Find("Camera") != null || g.GetComponentsInChildren<UIWidget>().Length > 0)).ToList())
 			Print(go.transform, "", sb);
 		return sb.ToString();
 	}
@@ -116,6 +116,10 @@ static class Host
 		if (input != null)
 			sb.Append(" <").Append(input.value).Append('>');
 		sb.Append('\n');
+		var list = t.GetComponent<UITextList>();
+		if (list != null)
+			foreach (var line in list.lines)
+				sb.Append(indent).Append("  | ").Append(line).Append('\n');
 		foreach (Transform child in t)
 			Print(child, indent + "  ", sb);
 	}
