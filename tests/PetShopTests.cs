@@ -71,6 +71,9 @@ public class PetShopTests : GameTest
 		Assert.Equal(3, saved.hasMeatCount);
 		Assert.Equal("X3", Label(Pen + "Feed/Label"));
 		Assert.Equal("100%", Label(Pen + "Backpack/War0/HungerBar/Label"));
+		// The back key leaves the pig pen for the lobby.
+		EngineHost.PressKey(KeyCode.Escape);
+		RunUntil(() => Screen("Lobby"));
 		Assert.Empty(EngineHost.Errors);
 	}
 
