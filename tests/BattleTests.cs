@@ -71,13 +71,6 @@ public class BattleTests : GameTest
 		return Screen("Lobby") || Screen("DailyAttendance");
 	}
 
-	static PlayerInfo Saved()
-	{
-		PlayerInfo p;
-		AnalogServer.ReadObjectFromCache(out p);
-		return p;
-	}
-
 	// The item bar's slot that holds an item.
 	string Slot(int item)
 	{

@@ -117,6 +117,14 @@ public abstract class GameTest : IDisposable
 		Run(1f);
 	}
 
+	// The player's save as the game last wrote it.
+	protected static Common.PlayerInfo Saved()
+	{
+		Common.PlayerInfo p;
+		AnalogServer.ReadObjectFromCache(out p);
+		return p;
+	}
+
 	protected string Label(string path)
 	{
 		return Find(path).GetComponent<UILabel>().text;

@@ -179,13 +179,6 @@ public class MiniGameTests : GameTest, IDisposable
 		OnTheArenaScreen();
 	}
 
-	static PlayerInfo Saved()
-	{
-		PlayerInfo p;
-		AnalogServer.ReadObjectFromCache(out p);
-		return p;
-	}
-
 	// Another player's request to the server stand-in, as their own game would send it.
 	static string Post(string path, string form)
 	{

@@ -30,13 +30,6 @@ public class PetShopTests : GameTest
 		AnalogServer.WriteObjectToCache(p);
 	}
 
-	static PlayerInfo Saved()
-	{
-		PlayerInfo p;
-		AnalogServer.ReadObjectFromCache(out p);
-		return p;
-	}
-
 	void Open(string button, string scene)
 	{
 		Tap(button);
