@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (UnityEngine.dll), not the real one: rendering, audio, physics and animation parts that hold values and draw, play or hit nothing.
+// Stand-in for the Unity engine (UnityEngine.dll), not the real one: rendering, audio and animation parts that hold values and draw or play nothing; rays against box and capsule colliders.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -134,20 +135,95 @@ namespace UnityEngine
 		public void Play() { }
 	}
 
+	// A box of bounds (center and size in the object's space); a ray from inside it does not hit it, as in the engine.
 	public class Collider : Component
 	{
 		public bool enabled = true;
 		public Bounds bounds;
+
+		// The distance along the ray to where it enters the shape, in the shape's own space.
+		internal virtual bool Enter(Vector3 o, Vector3 d, out float t) { return Box(o - bounds.center, d, bounds.size * 0.5f, out t); }
+
+		internal static bool Box(Vector3 o, Vector3 d, Vector3 half, out float t)
+		{
+			float near = float.MinValue, far = float.MaxValue;
+			for (int i = 0; i < 3; i++)
+			{
+				float oi = i == 0 ? o.x : i == 1 ? o.y : o.z, di = i == 0 ? d.x : i == 1 ? d.y : d.z, h = i == 0 ? half.x : i == 1 ? half.y : half.z;
+				if (Math.Abs(di) < 1e-9f)
+				{
+					if (Math.Abs(oi) > h) { t = 0f; return false; }
+					continue;
+				}
+				float a = (-h - oi) / di, b = (h - oi) / di;
+				near = Math.Max(near, Math.Min(a, b));
+				far = Math.Min(far, Math.Max(a, b));
+			}
+			t = near;
+			return near <= far && near >= 0f && half.x > 0f && half.y > 0f && half.z > 0f;
+		}
+
+		internal static bool Sphere(Vector3 o, Vector3 d, float radius, out float t)
+		{
+			float b = Vector3.Dot(o, d), a = Vector3.Dot(d, d), c = Vector3.Dot(o, o) - radius * radius, q = b * b - a * c;
+			t = q < 0f ? 0f : (-b - (float)Math.Sqrt(q)) / a;
+			return q >= 0f && c > 0f && t >= 0f;
+		}
+	}
+
+	// A capsule along the object's X, Y or Z axis (direction 0, 1 or 2): a tube of radius and height, its ends round.
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float radius = 0.5f, height = 2f;
+		public int direction = 1;
+
+		internal override bool Enter(Vector3 o, Vector3 d, out float t)
+		{
+			// Turn the axis to X.
+			o -= center;
+			if (direction == 1) { o = new Vector3(o.y, o.x, o.z); d = new Vector3(d.y, d.x, d.z); }
+			if (direction == 2) { o = new Vector3(o.z, o.y, o.x); d = new Vector3(d.z, d.y, d.x); }
+			float half = Math.Max(height / 2f - radius, 0f), a = d.y * d.y + d.z * d.z, b = o.y * d.y + o.z * d.z, c = o.y * o.y + o.z * o.z - radius * radius;
+			bool inside = c <= 0f && Math.Abs(o.x) <= half;
+			if (a > 1e-12f && b * b - a * c >= 0f && !inside)
+			{
+				t = (-b - (float)Math.Sqrt(b * b - a * c)) / a;
+				if (t >= 0f && Math.Abs(o.x + d.x * t) <= half) return true;
+			}
+			float t1, t2;
+			bool h1 = Sphere(o - new Vector3(half, 0f, 0f), d, radius, out t1), h2 = Sphere(o + new Vector3(half, 0f, 0f), d, radius, out t2);
+			t = h1 && (!h2 || t1 < t2) ? t1 : t2;
+			return !inside && (h1 || h2) && Math.Abs(o.x + d.x * t) >= half - 1e-4f;
+		}
 	}
 
 	public class Collision { public Collider collider; }
 
+	// Casts against the enabled colliders of active objects on the mask's layers; the nearest hit within the distance.
 	public static class Physics
 	{
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask) { return Raycast(ray.origin, ray.direction, out hitInfo, distance, layerMask); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float distance, int layerMask) { RaycastHit hit; return Raycast(origin, direction, out hit, distance, layerMask); }
+		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			direction = direction.normalized;
+			float best = distance;
+			foreach (var g in EngineHost.objects)
+				if ((layerMask & 1 << g.layer) != 0 && g.activeInHierarchy)
+					foreach (var c in g.comps.OfType<Collider>())
+					{
+						float t;
+						var o = g.transform.InverseTransformPoint(origin);
+						if (!c.enabled || !c.Enter(o, g.transform.InverseTransformPoint(origin + direction) - o, out t) || t > best) continue;
+						best = t;
+						hitInfo.point = origin + direction * t;
+						hitInfo.collider = c;
+					}
+			return (object)hitInfo.collider != null;
+		}
 	}
 
 	// Records the clip last asked for; it counts as playing until another is asked for. Unknown clips have length 0.

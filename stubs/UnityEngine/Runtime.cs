@@ -15,7 +15,8 @@ namespace UnityEngine
 		internal static List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		internal static List<KeyValuePair<string, AsyncOperation>> loads = new List<KeyValuePair<string, AsyncOperation>>();
 		internal static HashSet<KeyCode> keys = new HashSet<KeyCode>(), nextKeys = new HashSet<KeyCode>();
-		internal static bool building;
+		internal static bool building, mouse;
+		static Vector3? nextMouse;
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 
 		public static bool QuitRequested;
@@ -23,6 +24,9 @@ namespace UnityEngine
 		public static IEnumerable<GameObject> Roots { get { return objects.Where(g => (object)g.transform.parent == null).ToList(); } }
 
 		public static void PressKey(KeyCode key) { nextKeys.Add(key); }
+
+		// The left mouse button goes down at a screen point for the next frame.
+		public static void PressMouse(Vector3 screenPoint) { nextMouse = screenPoint; }
 
 		public static void Frame(float deltaTime)
 		{
@@ -32,6 +36,8 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += deltaTime;
 			keys = nextKeys;
 			nextKeys = new HashSet<KeyCode>();
+			if (mouse = nextMouse.HasValue) Input.mousePosition = nextMouse.Value;
+			nextMouse = null;
 			Each("Start", true);
 			if (Time.timeScale > 0f) Each("FixedUpdate", false);
 			Each("Update", false);
@@ -57,6 +63,7 @@ namespace UnityEngine
 				l.Value.isDone = true;
 			}
 			keys.Clear();
+			mouse = false;
 		}
 
 		// Calls a callback on every running script: Start on those not started yet, else on those started.
@@ -83,6 +90,8 @@ namespace UnityEngine
 			loads.Clear();
 			keys.Clear();
 			nextKeys.Clear();
+			nextMouse = null;
+			mouse = false;
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0f;
 			Time.timeScale = 1f;
 			Time.frameCount = 0;
@@ -122,7 +131,7 @@ namespace UnityEngine
 	{
 		public static Vector3 mousePosition;
 		public static bool GetKeyDown(KeyCode key) { return EngineHost.keys.Contains(key); }
-		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && EngineHost.mouse; }
 	}
 
 	public enum KeyCode { None = 0, Escape = 27 }
