@@ -16,7 +16,11 @@ static class Host
 	static void Main()
 	{
 		var root = new GameObject("Root");
-		root.AddComponent<Game>();
+		var game = root.AddComponent<Game>();
+		// The boot scene's language; GAME_LANGUAGE names another (SimplifiedChinese, Chinese, English).
+		var language = Environment.GetEnvironmentVariable("GAME_LANGUAGE");
+		if (!string.IsNullOrEmpty(language))
+			game.language = (GCore.Language)Enum.Parse(typeof(GCore.Language), language, true);
 		root.AddComponent<Story>();
 		root.AddComponent<ThirdPartyPlugin>();
 		root.AddComponent<NetTime>();
@@ -42,8 +46,9 @@ static class Host
 				Console.Write(ShowScreen());
 				continue;
 			}
-			if (verb == "key")
-				EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+			KeyCode key;
+			if (verb == "key" && Enum.TryParse(arg, true, out key))
+				EngineHost.PressKey(key);
 			else if (verb == "tap" || verb == "type")
 			{
 				var go = Find(arg);
@@ -84,7 +89,7 @@ static class Host
 		if (top == null || parts.Length == 1)
 			return top;
 		var t = top.transform.Find(parts[1]);
-		return t != null && t.gameObject.activeSelf ? t.gameObject : null;
+		return t != null && t.gameObject.activeInHierarchy ? t.gameObject : null;
 	}
 
 	static string ShowScreen()

@@ -14,6 +14,10 @@ public class LgLobby : MonoBehaviour
 
     void Start()
     {
+        // Until a list arrives, each visit asks for the challengers the way a PK result does.
+        if (Global.Challengers.Count == 0)
+            Game.handle.OnUpdateArenaRank(string.Empty);
+
         // At the lowest quality level the glow image effect on the main camera is turned off.
         if (QualitySettings.GetQualityLevel() == 0)
         {
@@ -116,10 +120,6 @@ public class LgLobby : MonoBehaviour
 
             http.GET(url, "OnAnnouncementResponse");
         }
-
-        // Until a list arrives, each visit asks for the challengers the way a PK result does.
-        if (Global.Challengers.Count == 0)
-            Game.handle.OnUpdateArenaRank(string.Empty);
 
         if (Global.InterPlatform == GCore.Platform.Sohu &&
             Application.internetReachability != NetworkReachability.NotReachable &&

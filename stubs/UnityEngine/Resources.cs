@@ -48,7 +48,7 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 	}
 
-	// Builds a prefab (outside the scene) from the view format in CONVENTIONS.md.
+	// Builds a prefab (outside the scene) from the view format in README.md (Views).
 	static class View
 	{
 		internal static GameObject Build(string[] lines)
