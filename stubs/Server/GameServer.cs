@@ -121,6 +121,14 @@ public class GameServer
 				}
 				reply = string.Join(";", players.Where(p => Team(p.Value)).OrderBy(p => p.Value.Rank).Select(p => Entry(p.Key, p.Value)));
 				break;
+			case "/ServerPayment/exchange":
+				// codes.txt: one code a line, a space, its gift; redeemed.txt: "user code" lines, each code once per user.
+				string codes = Path.Combine(Path.GetDirectoryName(file), "codes.txt"), redeemed = Path.Combine(Path.GetDirectoryName(file), "redeemed.txt");
+				string gift = File.Exists(codes) ? File.ReadAllLines(codes).Select(l => l.Split(new[] { ' ' }, 2)).Where(f => f.Length == 2 && f[0] == A("code"))
+					.Select(f => f[1]).FirstOrDefault() : null;
+				if (gift == null || File.Exists(redeemed) && File.ReadAllLines(redeemed).Contains(A("user") + " " + A("code"))) return "";
+				File.AppendAllText(redeemed, A("user") + " " + A("code") + "\n");
+				return gift;
 			case "/ServerPayment/verify": return "0";
 			case "/ServerPayment/shareaward": case "/ServerPayment/cypaymobile": case "/ServerPayment/mmiap": break;
 			default: return null;
