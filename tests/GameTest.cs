@@ -12,6 +12,7 @@ using UnityEngine;
 public abstract class GameTest : IDisposable
 {
 	static GameServer server;
+	protected static string serverData;
 	protected readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 	protected const float Step = 1f / 30f;
 
@@ -23,7 +24,7 @@ public abstract class GameTest : IDisposable
 			l.Start();
 			int port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
-			server = GameServer.Start("http://127.0.0.1:" + port + "/", Path.Combine(Path.GetTempPath(), "game-server-" + port));
+			server = GameServer.Start("http://127.0.0.1:" + port + "/", serverData = Path.Combine(Path.GetTempPath(), "game-server-" + port));
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Directory.CreateDirectory(dataDir);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Common;
 using UnityEngine;
 using Xunit;
@@ -187,11 +188,13 @@ public class PetShopTests : GameTest
 	[Fact]
 	public void ARedeemCodeFromTheSettingsGrantsItsExchangedGift()
 	{
+		const string window = "Setting_UI/Camera/Anchor/GemExchange_UI/Panel/";
+		File.WriteAllText(Path.Combine(serverData, "codes.txt"), "GIFT2026 Gift^For you^101|20;102|3;100|5\n");
 		Boot();
 		Open("Login_UI/Camera/Anchor/Panel/Setting", "Setting");
 		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
-		Find("Setting_UI/Camera/Anchor/GemExchange_UI/Panel/Input").GetComponent<UIInput>().value = "Gift^For you^101|20;102|3;100|5";
-		Open("Setting_UI/Camera/Anchor/GemExchange_UI/Panel/OK", "ExchangedGiftBox");
+		Find(window + "Input").GetComponent<UIInput>().value = "GIFT2026";
+		Open(window + "OK", "ExchangedGiftBox");
 		var saved = Saved();
 		Assert.Equal(20, saved.hasMeatCount);
 		Assert.Equal(3, saved.coupon);
@@ -201,6 +204,12 @@ public class PetShopTests : GameTest
 		Assert.Null(Find("ExchangeGift_UI/Camera/Anchor/Panel/G4"));
 		Tap("ExchangeGift_UI/Camera/Anchor/Panel/ReceiveBtn");
 		RunUntil(() => Screen("Setting"));
+		// The same code again has been redeemed.
+		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
+		Find(window + "Input").GetComponent<UIInput>().value = "GIFT2026";
+		Open(window + "OK", "ExchangedGiftBox");
+		Assert.Equal("兑换码不存在或已经被兑换", Label("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/Label"));
+		Assert.Equal(5, Saved().gem);
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -305,7 +314,7 @@ public class PetShopTests : GameTest
 		Tap(window + "/Panel/Close");
 		Assert.Null(Find(window));
 		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
-		Find(window + "/Panel/Input").GetComponent<UIInput>().value = "NOSUCHCODE";
+		Find(window + "/Panel/Input").GetComponent<UIInput>().value = "x^y^100|5000";
 		Open(window + "/Panel/OK", "ExchangedGiftBox");
 		Assert.Equal("兑换码不存在或已经被兑换", Label("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/Label"));
 		Open("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/OK", "Setting");
