@@ -21,14 +21,15 @@ namespace UnityEngine
 		{
 			var server = Environment.GetEnvironmentVariable("GAME_SERVER");
 			url = Regex.Replace(url, "^[A-Za-z][A-Za-z0-9+.-]*://[^/?#]*", (string.IsNullOrEmpty(server) ? "http://127.0.0.1:8080" : server).TrimEnd('/'));
+			// Made on the caller's thread: Mono's configuration, read by the first request and the first save, breaks when two threads load it at once.
+			var req = (HttpWebRequest)WebRequest.Create(url);
+			req.Proxy = null;
+			req.KeepAlive = false;
+			req.ServicePoint.Expect100Continue = false;
 			new Thread(() =>
 			{
 				try
 				{
-					var req = (HttpWebRequest)WebRequest.Create(url);
-					req.Proxy = null;
-					req.KeepAlive = false;
-					req.ServicePoint.Expect100Continue = false;
 					if (form != null)
 					{
 						var data = form.data;
