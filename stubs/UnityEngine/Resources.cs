@@ -64,7 +64,9 @@ namespace UnityEngine
 					if (s == "" || s[0] == '#') continue;
 					int depth = (line.Length - line.TrimStart(' ').Length) / 2, sep = s.IndexOf(" : ");
 					var name = (sep < 0 ? s : s.Substring(0, sep)).Trim();
-					var go = new GameObject(name.TrimStart('-').Trim()) { activeSelf = name[0] != '-' };
+					int layer = name.EndsWith("]") ? name.LastIndexOf(" [") : -1;
+					var go = new GameObject((layer < 0 ? name : name.Substring(0, layer)).TrimStart('-').Trim()) { activeSelf = name[0] != '-' };
+					if (layer >= 0) go.layer = LayerMask.NameToLayer(name.Substring(layer + 2).TrimEnd(']'));
 					if (depth > 0) go.transform.SetParent(path[depth - 1]);
 					path.RemoveRange(depth, path.Count - depth);
 					path.Add(go.transform);

@@ -44,6 +44,8 @@ namespace UnityEngine
 			foreach (var c in coroutines.ToArray())
 				if (c.Ready(false)) c.Step();
 			Each("LateUpdate", false);
+			// Scripts added during the frame start in it, as in the engine, before the end of the frame.
+			Each("Start", true);
 			foreach (var c in coroutines.ToArray())
 				if (c.Ready(true)) c.Step();
 			coroutines.RemoveAll(c => c.done);
