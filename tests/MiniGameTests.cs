@@ -72,13 +72,9 @@ public class MiniGameTests : GameTest, IDisposable
 		b.functionName = function;
 	}
 
-	static void Call(object o, string method, params object[] args)
-	{
-		o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
-	}
-
 	// What the guess scene holds: its screen (UIRoot, with the cup maker whose handlers its buttons reach), three
-	// cups on their places with a lid animation, the paths of the three swaps and the bait.
+	// cups (on the Player layer, with a collider) on their places in front of the camera with a lid animation, the
+	// paths of the three swaps and the bait.
 	static void BuildGuess()
 	{
 		var ui = Child(null, "UIRoot");
@@ -87,15 +83,17 @@ public class MiniGameTests : GameTest, IDisposable
 		var places = Enumerable.Range(0, 3).Select(i => Child(null, "place" + i).transform).ToArray();
 		for (int i = 0; i < 3; i++)
 		{
-			places[i].position = new Vector3(i - 1, 0, 0);
+			places[i].position = new Vector3(i - 1, 0, 5);
 			var cup = Child(null, "cup" + i).AddComponent<Cup>();
+			cup.gameObject.layer = LayerMask.NameToLayer("Player");
+			cup.gameObject.AddComponent<Collider>().bounds.size = new Vector3(0.8f, 1, 0.8f);
 			cup.uid = i + 1;
 			cup.position = places[i];
 			Child(cup.gameObject, "lid").AddComponent<Animator>();
 			makers.cups.Add(cup);
 		}
 		foreach (var p in new[] { new[] { 0, 1 }, new[] { 2, 1 }, new[] { 0, 2 } })
-			makers.paths.Add(new CupMakers.Path { clockwise = { places[p[1]] }, counterclockwise = { places[p[0]] } });
+			makers.paths.Add(new CupMakers.Path { clockwise = { places[p[0]], places[p[1]] }, counterclockwise = { places[p[1]], places[p[0]] } });
 		var panel = Child(ui, "Camera/Anchor/Panel");
 		Child(panel, "Label").AddComponent<UILabel>().gameObject.AddComponent<TweenAlpha>();
 		foreach (var n in new[] { "LevelLab", "AwardLab", "ConsumeLab", "RemainLab" })
@@ -131,15 +129,11 @@ public class MiniGameTests : GameTest, IDisposable
 		Child(null, "BattleResCache").AddComponent<BattleResCache>();
 	}
 
-	// A tap on the cup with the bait: the scene picks it by a raycast, which hits nothing in the engine
-	// stand-in, so the test does what CupMakers.Update does on that hit.
-	void PickTheLuckyCup()
+	// A press on a cup where the player sees it; CupMakers.Update picks it.
+	void Pick(Cup cup)
 	{
-		var makers = Find("UIRoot").GetComponent<CupMakers>();
-		var cup = makers.FindCupByID((int)typeof(CupMakers).GetField("luckCup", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(makers));
-		cup.Open();
-		Call(makers, "SetTips", "", "OnPassLevelDelay");
-		Call(makers, "OnPickComplete", cup);
+		EngineHost.PressMouse(Camera.main.WorldToScreenPoint(cup.transform.position));
+		Run(Step);
 	}
 
 	void EnterGuessCup(int passed, Action<PlayerInfo> setup)
@@ -149,12 +143,15 @@ public class MiniGameTests : GameTest, IDisposable
 		RunUntil(() => Screen("GuessCup") && Find(Guess + "LevelLab") != null && Label(Guess + "LevelLab") != "");
 	}
 
-	// Starts a round and waits until the swaps are over and the player is asked to choose.
-	void PlayARound()
+	// Starts a round, watches the cup the bait is shown under and waits until the swaps are over and the player is
+	// asked to choose; gives that cup.
+	Cup PlayARound()
 	{
-		Tap(Guess + "StartBtn");
+		UICamera.Tap(Find(Guess + "StartBtn"));
 		Assert.Null(Find(Guess + "StartBtn"));
+		var lucky = Find("UIRoot").GetComponent<CupMakers>().cups.Single(c => c.IsOpen);
 		RunUntil(() => Find(Guess + "Label") != null && Label(Guess + "Label").StartsWith("猜猜肉在哪儿"), 10);
+		return lucky;
 	}
 
 	// Other players who chose their pets (level << 16 + role) for the arena: they rank above the next newcomer.
@@ -273,8 +270,8 @@ public class MiniGameTests : GameTest, IDisposable
 		Assert.Equal("Level 1", Label(Guess + "LevelLab"));
 		Assert.Equal(NGUITools.L("本关奖励：") + 10 + " " + NGUITools.L("肉"), Label(Guess + "AwardLab"));
 
-		PlayARound();
-		PickTheLuckyCup();
+		Pick(PlayARound());
+		Assert.NotNull(Find("bait"));
 		var saved = Saved();
 		Assert.Equal(5, saved.guessTimes);
 		Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), saved.lastGuessDate);
@@ -298,13 +295,16 @@ public class MiniGameTests : GameTest, IDisposable
 		Assert.Null(Find(Guess + "RemainLab"));
 		Assert.Equal(NGUITools.L("本次消耗：") + 5 + " " + NGUITools.L("钻石"), Label(Guess + "ConsumeLab"));
 
-		// A player who has won five rounds plays level 6.
-		Find("UIRoot").GetComponent<CupMakers>().level = 6;
-		PlayARound();
-		PickTheLuckyCup();
+		// A player who has won five rounds plays level 6 and picks a wrong cup.
+		var makers = Find("UIRoot").GetComponent<CupMakers>();
+		makers.level = 6;
+		var lucky = PlayARound();
+		Pick(makers.cups.First(c => c != lucky));
+		Assert.Null(Find("bait"));
 		Assert.Equal(0, Saved().gem);
 		Assert.Equal(-1, Saved().guessTimes);
 		RunUntil(() => Find(Guess + "StartBtn") != null, 5);
+		Assert.Equal(6, makers.level);
 		Tap(Guess + "StartBtn");
 		Assert.True(LgMessageBox.Visible);
 		Tap("UIRoot/Camera/Anchor/MessageBox/Sprite/Cancel");
