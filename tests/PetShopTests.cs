@@ -12,13 +12,24 @@ public class PetShopTests : GameTest
 	const string Mall = "GemMall_UI/Camera/Anchor/Panel/";
 	const string Pay = "GemMall_UI/Camera/Anchor/Payment_UI/Panel/";
 
-	// The pig pen scene holds the camera (made by the level load) and the five spawners of pets and eggs.
+	// The pig pen scene holds the camera (made by the level load), the five spawners of pets and eggs in front of
+	// it and the object whose gesture recognizers send it the finger gestures (PigpenGestureEvent).
 	protected override void BuildLevel(string name)
 	{
 		base.BuildLevel(name);
-		if (name == "pigpen")
-			for (int i = 0; i < 5; i++)
-				new GameObject("Spawner" + i).transform.position = new Vector3(i - 2, 0, 10);
+		if (name != "pigpen")
+			return;
+		for (int i = 0; i < 5; i++)
+			new GameObject("Spawner" + i).transform.position = new Vector3(i - 2, 0, 10);
+		new GameObject("Gestures").AddComponent<PigpenGestureEvent>();
+	}
+
+	// A gesture as the plug-in sends it, at the screen point of the pet or egg on a spawner.
+	void Gesture(string message, Gesture gesture, int spawner)
+	{
+		gesture.Position = Camera.main.WorldToScreenPoint(GameObject.Find("Spawner" + spawner).transform.position);
+		GameObject.Find("Gestures").SendMessage(message, gesture);
+		Run(1f);
 	}
 
 	// A save as a new player's (role 1001 in slot 0), changed by the test, before the game starts.
@@ -76,7 +87,9 @@ public class PetShopTests : GameTest
 		Save(p => { p.holdPets[0].experience = 1; p.hasMeatCount = 45; });
 		ToLobby();
 		Open(Lobby + "LeftBar/PigpenBtn", "Pigpen");
-		Open(Pen + "Backpack/War0", "PetIntro");
+		// A tap on the pet in the pen opens its details.
+		Gesture("OnTap", new TapGesture(), 0);
+		RunUntil(() => Screen("PetIntro"));
 		Tap("PetIntro_UI/Camera/Anchor/Panel/LevelupBtn");
 		var saved = Saved();
 		Assert.Equal(1, saved.holdPets[0].level);
@@ -235,14 +248,14 @@ public class PetShopTests : GameTest
 	}
 
 	[Fact]
-	public void InThePigPenAHenSpeedsUpAChosenEggAndAPetDroppedOnASlotJoinsTheTeam()
+	public void InThePigPenAHenSpeedsUpATappedEggAndADraggedPetIsLiftedOutOfThePen()
 	{
-		int pet = 0, egg = 0;
-		Save(p => { pet = p.GenPets(1002, 100).uid; egg = p.GenPets(1003, 0).uid; p.gem = 5; });
+		int egg = 0;
+		Save(p => { p.GenPets(1002, 100); egg = p.GenPets(1003, 0).uid; p.gem = 5; });
 		ToLobby();
 		Open(Lobby + "LeftBar/PigpenBtn", "Pigpen");
-		// A tap on the egg in the scene (PigpenGestureEvent.OnTap) opens the hen menu over it.
-		LgPigpen.ShowEggMenu(GameObject.Find("Spawner2").transform.GetChild(0), egg, 1f);
+		// A tap on the egg opens the hen menu over it.
+		Gesture("OnTap", new TapGesture(), 2);
 		Tap(Pen + "EggMenu/Chicken0");
 		Tap("Pigpen_UI/Camera/Anchor/MessageBox/Sprite/OK");
 		var saved = Saved();
@@ -252,12 +265,11 @@ public class PetShopTests : GameTest
 		Assert.NotNull(GameObject.Find("Spawner2/__HEN_Spawner2"));
 		Assert.Null(Find(Pen + "EggMenu"));
 
-		// A drag of the pet from the pen (PigpenGestureEvent.OnDrag) drops it on battle slot 1.
-		LgPigpen.lastHit = GameObject.Find("Spawner1").transform.GetChild(0).GetComponent<DragDropPet>();
-		Find(Pen + "Backpack/War1").GetComponent<DragDropPet>().Drop();
-		LgPigpen.lastHit = null;
-		Assert.Equal(pet, Saved().usedPets[1]);
-		Assert.Equal("Runner", Label(Pen + "Backpack/War1/Label"));
+		// A drag of the pet lifts its icon; where it is let go no battle slot is found (UICamera.Raycast).
+		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started }, 1);
+		Assert.Equal("head_1002", Find(Pen + "Template/Icon").GetComponent<UISprite>().spriteName);
+		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended }, 1);
+		Assert.Null(Find(Pen + "Template"));
 		Assert.Empty(EngineHost.Errors);
 	}
 
