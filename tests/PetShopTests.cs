@@ -28,9 +28,20 @@ public class PetShopTests : GameTest
 	// A gesture as the plug-in sends it, at the screen point of the pet or egg on a spawner.
 	void Gesture(string message, Gesture gesture, int spawner)
 	{
-		gesture.Position = Camera.main.WorldToScreenPoint(GameObject.Find("Spawner" + spawner).transform.position);
+		Gesture(message, gesture, Camera.main.WorldToScreenPoint(GameObject.Find("Spawner" + spawner).transform.position));
+	}
+
+	void Gesture(string message, Gesture gesture, Vector2 at)
+	{
+		gesture.Position = at;
 		GameObject.Find("Gestures").SendMessage(message, gesture);
 		Run(1f);
+	}
+
+	// The screen point of a UI object: the UI camera's unit is a pixel, from the centre of the screen.
+	Vector2 At(string path)
+	{
+		return (Vector2)Find(path).GetComponent<Collider>().bounds.center + new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
 	}
 
 	// A save as a new player's (role 1001 in slot 0), changed by the test, before the game starts.
@@ -70,6 +81,12 @@ public class PetShopTests : GameTest
 		ToLobby();
 		Open(Lobby + "LeftBar/PigpenBtn", "Pigpen");
 		Assert.Equal("X10", Label(Pen + "Feed/Label"));
+		// Meat dragged from the stack onto the pet in the pen feeds that pet.
+		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started }, At(Pen + "Feed"));
+		Assert.Equal("cwgl_3", Find(Pen + "Template/Icon").GetComponent<UISprite>().spriteName);
+		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended }, 0);
+		Assert.Equal(58, Saved().holdPets[0].hunger);
+		Assert.Equal("X9", Label(Pen + "Feed/Label"));
 		Tap(Pen + "Feed");
 		var saved = Saved();
 		Assert.Equal(100, saved.holdPets[0].hunger);
@@ -257,10 +274,10 @@ public class PetShopTests : GameTest
 	}
 
 	[Fact]
-	public void InThePigPenAHenSpeedsUpATappedEggAndADraggedPetIsLiftedOutOfThePen()
+	public void InThePigPenAHenSpeedsUpATappedEggAndADraggedPetJoinsTheTeamOnTheSlotItIsDroppedOn()
 	{
-		int egg = 0;
-		Save(p => { p.GenPets(1002, 100); egg = p.GenPets(1003, 0).uid; p.gem = 5; });
+		int pet = 0, egg = 0;
+		Save(p => { pet = p.GenPets(1002, 100).uid; egg = p.GenPets(1003, 0).uid; p.gem = 5; });
 		ToLobby();
 		Open(Lobby + "LeftBar/PigpenBtn", "Pigpen");
 		// A tap on the egg opens the hen menu over it.
@@ -274,11 +291,13 @@ public class PetShopTests : GameTest
 		Assert.NotNull(GameObject.Find("Spawner2/__HEN_Spawner2"));
 		Assert.Null(Find(Pen + "EggMenu"));
 
-		// A drag of the pet lifts its icon; where it is let go no battle slot is found (UICamera.Raycast).
+		// A drag of the pet from the pen lifts its icon and drops it on battle slot 1.
 		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Started }, 1);
 		Assert.Equal("head_1002", Find(Pen + "Template/Icon").GetComponent<UISprite>().spriteName);
-		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended }, 1);
+		Gesture("OnDrag", new DragGesture { Phase = ContinuousGesturePhase.Ended }, At(Pen + "Backpack/War1"));
 		Assert.Null(Find(Pen + "Template"));
+		Assert.Equal(pet, Saved().usedPets[1]);
+		Assert.Equal("Runner", Label(Pen + "Backpack/War1/Label"));
 		Assert.Empty(EngineHost.Errors);
 	}
 

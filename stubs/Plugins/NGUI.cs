@@ -115,9 +115,18 @@ public class UIInput : MonoBehaviour
 
 public class UICamera : MonoBehaviour
 {
+	static readonly List<UICamera> list = new List<UICamera>();
+	void OnEnable() { list.Add(this); }
+	void OnDisable() { list.Remove(this); }
+
+	// A UI camera looks straight ahead, one unit a screen pixel, the screen's centre on its axis: the ray goes
+	// in at the point to the colliders on the camera's own layer.
 	public static bool Raycast(Vector3 inPos, out RaycastHit hit)
 	{
 		hit = new RaycastHit();
+		foreach (var c in list)
+			if (c != null && Physics.Raycast(c.transform.TransformPoint(new Vector3(inPos.x - Screen.width / 2f, inPos.y - Screen.height / 2f, -1000f)),
+				c.transform.forward, out hit, 2000f, 1 << c.gameObject.layer)) return true;
 		return false;
 	}
 

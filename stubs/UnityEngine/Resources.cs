@@ -163,6 +163,7 @@ namespace UnityEngine
 			if (t == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
 			if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
 			if (t == typeof(Vector4)) return new Vector4(n[0], n[1], n[2], n[3]);
+			if (t == typeof(Bounds)) return new Bounds { center = new Vector3(n[0], n[1], n[2]), size = new Vector3(n[3], n[4], n[5]) };
 			return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
 		}
 	}
