@@ -54,7 +54,7 @@ namespace UnityEngine
 		internal static GameObject Build(string[] lines)
 		{
 			var path = new List<Transform>();
-			var sets = new List<Tuple<Component, string, string>>();
+			var sets = new List<Tuple<object, string, string>>();
 			EngineHost.building = true;
 			try
 			{
@@ -74,7 +74,8 @@ namespace UnityEngine
 						int j = i;
 						while (j < s.Length && !char.IsWhiteSpace(s[j]) && s[j] != '(') j++;
 						var type = s.Substring(i, j - i);
-						var c = go.AddComponent(EngineHost.FindType(type) ?? throw new Exception("view: no component type " + type));
+						// GameObject(field=value) sets the object's own fields (layer).
+						var c = type == "GameObject" ? (object)go : go.AddComponent(EngineHost.FindType(type) ?? throw new Exception("view: no component type " + type));
 						i = j;
 						if (j == s.Length || s[j] != '(') continue;
 						bool quoted = false;
@@ -161,6 +162,7 @@ namespace UnityEngine
 			if (t == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
 			if (t == typeof(Vector2)) return new Vector2(n[0], n[1]);
 			if (t == typeof(Vector4)) return new Vector4(n[0], n[1], n[2], n[3]);
+			if (t == typeof(Bounds)) return new Bounds { center = new Vector3(n[0], n[1], n[2]), size = new Vector3(n[3], n[4], n[5]) };
 			return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
 		}
 	}
