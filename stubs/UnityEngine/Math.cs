@@ -108,7 +108,9 @@ namespace UnityEngine
 		{
 			Vector3 a = fromDirection.normalized, b = toDirection.normalized, c = Vector3.Cross(a, b);
 			float d = Vector3.Dot(a, b);
-			if (d < -0.999999f)
+			// Only exactly opposite directions take a fixed axis: nearly opposite ones still turn the short way, so an up
+			// set round the x axis keeps its heading as it passes straight down.
+			if (d < 0f && c.sqrMagnitude < 1e-20f)
 			{
 				var axis = Vector3.Cross(Vector3.right, a);
 				return AngleAxis(180f, axis.sqrMagnitude > 1e-6f ? axis : Vector3.Cross(Vector3.up, a));
