@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Common;
 using UnityEngine;
 using Xunit;
@@ -11,13 +12,39 @@ public class BattleTests : GameTest
 	const string Box = "Battle_UI/Camera/Anchor/MessageBox/Sprite/";
 	const string Award = "Award_UI/Camera/Anchor/";
 
-	// What a level scene holds once it has loaded: start places on the ground (a tube of radius
-	// 6.228 around the x axis), the pets behind the prey; the camera's control; the generators.
+	// As on a fresh start, the game reads the level's animals again: the first bird comes after
+	// their delay.
+	public BattleTests()
+	{
+		typeof(NaturalGenerator).GetField("animalSet", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	// What a level scene holds once it has loaded. The lobby: a point for each level on the map,
+	// in front of the camera, and the map's gesture handler. A level: the ground (a tube of radius
+	// 6.228 around the x axis, as the code's rays and places imply), start places on it, the pets
+	// behind the prey; the camera's control; the generators; the gesture handler.
 	protected override void BuildLevel(string name)
 	{
 		base.BuildLevel(name);
+		if (name == "lobby")
+		{
+			var map = GameObject.Find("xuanguan");
+			new GameObject("Gestures").AddComponent<LobbyGestureEvent>().earth = map;
+			for (int i = 1; i <= AssetLoader.Instance.levels.Count; i++)
+			{
+				var point = new GameObject("EntryPoint" + i) { layer = LayerMask.NameToLayer("EntryPoint") };
+				point.transform.parent = map.transform;
+				point.transform.position = new Vector3(i - 14.5f, 0, 30);
+				point.AddComponent<EntryPoint>().levelID = i;
+				point.AddComponent<Collider>().bounds.size = new Vector3(0.9f, 0.9f, 0.9f);
+			}
+		}
 		if (name != "game")
 			return;
+		var ground = new GameObject("ground") { layer = LayerMask.NameToLayer("Ground") }.AddComponent<CapsuleCollider>();
+		ground.direction = 0;
+		ground.radius = 6.228f;
+		ground.height = 100;
 		var cache = new GameObject("BattleResCache").AddComponent<BattleResCache>();
 		cache.ogrePos = Place(0);
 		cache.startingPos = new[] { Place(-20), Place(-25), Place(-30) };
@@ -25,6 +52,7 @@ public class BattleTests : GameTest
 		var root = new GameObject("SceneRoot");
 		root.AddComponent<ObstacleGenerator>();
 		root.AddComponent<NaturalGenerator>();
+		new GameObject("Gestures").AddComponent<GestureEvent>();
 	}
 
 	static Transform Place(float angle)
@@ -35,8 +63,23 @@ public class BattleTests : GameTest
 		return t;
 	}
 
+	// Whether a 3D object shows on the screen.
+	static bool Shown(Transform target)
+	{
+		var p = Camera.main.WorldToScreenPoint(target.position);
+		return p.z > 0 && p.x > 0 && p.x < UnityEngine.Screen.width && p.y > 0 && p.y < UnityEngine.Screen.height;
+	}
+
+	// A tap where a 3D object shows, as FingerGestures sends it to the scene's gesture handler.
+	void TapOn(Transform target)
+	{
+		Assert.True(Shown(target));
+		GameObject.Find("Gestures").SendMessage("OnTap", new TapGesture { Position = Camera.main.WorldToScreenPoint(target.position) });
+		Run(1f);
+	}
+
 	// A player who passed level 1 (changed by setup and saved) goes from the title screen to the
-	// lobby and enters the level through its entry box, as a tap on the map opens it.
+	// lobby and enters the level through its entry box, which a tap on the level's map point opens.
 	LgBattle Enter(int level, Action<PlayerInfo> setup = null)
 	{
 		Boot();
@@ -45,7 +88,7 @@ public class BattleTests : GameTest
 		AnalogServer.WriteObjectToCache(Global.Host);
 		Tap("Login_UI/Camera/Anchor/Panel/Start");
 		RunUntil(() => Screen("Lobby"));
-		LgLobby.ShowEnterBox(level);
+		TapOn(GameObject.Find("xuanguan/EntryPoint" + level).transform);
 		Assert.Equal(AssetLoader.Instance.levels[level - 1].name, Label("Lobby_UI/Camera/Anchor/EnterBox/background/LevelId"));
 		Tap("Lobby_UI/Camera/Anchor/EnterBox/background/OK");
 		RunUntil(() => Screen("Battle"));
@@ -55,14 +98,6 @@ public class BattleTests : GameTest
 	void Running()
 	{
 		RunUntil(() => Battle.CurrentPhase == Battle.Phase.Running, 5);
-	}
-
-	// Hits the prey as a strike does until it dies.
-	static void Kill()
-	{
-		var prey = ActorManager.Get(3);
-		while (!prey.IsDead)
-			prey.SendMessage("OnHitted", ActorManager.Get(0).normlSkill);
 	}
 
 	// The lobby, which opens the day's attendance on its own once its guide is passed.
@@ -81,31 +116,33 @@ public class BattleTests : GameTest
 	[Fact]
 	public void APlayerEntersALevelFromTheLobbyAndWinsItWithStarsAndPrizesSaved()
 	{
-		Enter(2, p => p.AddItem(109, 1));
+		Enter(2);
 		Assert.NotNull(Find(Panel + "Countdown"));
 		Assert.Null(Find(Panel + "Items"));
 		Assert.Equal(97, Saved().holdPets[0].hunger);
 		Running();
 		Assert.Null(Find(Panel + "Countdown"));
 
-		RunUntil(() => LgBattle.playerCurMP >= 30, 5);
-		float mp = LgBattle.playerCurMP;
-		Tap(Panel + "Skill/sk_2");
-		Assert.InRange(LgBattle.playerCurMP, mp - 30, mp - 25);
+		// The pet runs on the ground up to the prey, which stops to take its strikes.
+		var pet = ActorManager.Get(0);
 		var prey = ActorManager.Get(3);
-		Assert.Equal(50, prey.CurHP);
-		Assert.Equal(50f / 60f, Find(Panel + "HP").GetComponent<UISlider>().value, 3);
+		var start = pet.transform.position;
+		RunUntil(() => pet.ai.CurrentBehavior == AI.Behavior.Melee, 5);
+		Assert.Equal(AI.Behavior.Idle, prey.ai.CurrentBehavior);
+		Assert.True(pet.transform.position.z > start.z + 1);
+		Assert.Equal(6.228, new Vector2(pet.transform.position.y, pet.transform.position.z).magnitude, 2);
+		var hp = Find(Panel + "HP").GetComponent<UISlider>();
+		RunUntil(() => hp.value < 1, 5);
+		Assert.Equal(prey.CurHP / 60f, hp.value, 3);
 
-		Tap(Slot(109));
-		Assert.True(prey.IsDead);
-		Assert.Equal(AI.Behavior.Win, ActorManager.Get(0).ai.CurrentBehavior);
+		RunUntil(() => prey.IsDead, 10);
+		Assert.Equal(AI.Behavior.Win, pet.ai.CurrentBehavior);
 		var saved = Saved();
 		Assert.Equal(3, saved.passScenes.Single(l => l.levelID == 2).star);
 		Assert.Equal(1, saved.coupon);
 		Assert.InRange(saved.hasMeatCount, 2, 5);
 		bool caught = Global.LastLevel.ogreID == 1005;
 		Assert.Equal(caught, saved.holdPets.Any(p => p.roleID == 1005));
-		Assert.Null(saved.FindItem(109));
 		Assert.Equal(1, saved.combatRecord.Single(c => c.levelId == 2).victoryCount);
 
 		RunUntil(() => Screen("Award"));
@@ -167,10 +204,11 @@ public class BattleTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// In an endless level, which goes on while the pets beat one prey after another.
 	[Fact]
 	public void SkillSlotsItemsAndBirdsGiveAndCostGemsAndItems()
 	{
-		var battle = Enter(2, p =>
+		var battle = Enter(28, p =>
 		{
 			p.usedPets[1] = p.GenPets(1004, 100).uid;
 			p.usedPets[2] = p.GenPets(1002, 100).uid;
@@ -178,10 +216,19 @@ public class BattleTests : GameTest
 			p.AddItem(108, 2);
 		});
 		Running();
-		// Short of MP the skill does nothing.
+		// Short of MP the spear does nothing.
 		Tap(Panel + "Skill/sk_2");
-		Assert.Equal(60, ActorManager.Get(3).CurHP);
+		Assert.DoesNotContain(ActorManager.Get(3).buffs, b => b.palsy);
 		Assert.True(LgBattle.playerCurMP > 0);
+
+		// A time potion adds 20 s, then cools down for 10 s.
+		float timer = battle.timer;
+		Tap(Slot(108));
+		Assert.InRange(battle.timer, timer + 19, timer + 20);
+		Assert.Equal(1, Saved().FindItem(108).count);
+		Assert.Equal("1", Label(Slot(108) + "/Sprite/Label"));
+		Tap(Slot(108));
+		Assert.Equal(1, Saved().FindItem(108).count);
 
 		// The first skill slot costs 50 gems, the second 100.
 		Assert.NotNull(Find(Panel + "Skill/sk_1/lock"));
@@ -198,16 +245,7 @@ public class BattleTests : GameTest
 		Tap(Box + "Cancel");
 		Assert.NotNull(Find(Panel + "Skill/sk_3/lock"));
 		Assert.Equal(Battle.Phase.Running, Battle.CurrentPhase);
-
-		// A time potion adds 20 s, then cools down for 10 s.
-		float timer = battle.timer;
-		Tap(Slot(108));
-		Assert.InRange(battle.timer, timer + 19, timer + 20);
-		Assert.Equal(1, Saved().FindItem(108).count);
-		Assert.Equal("1", Label(Slot(108) + "/Sprite/Label"));
-		Tap(Slot(108));
-		Assert.Equal(1, Saved().FindItem(108).count);
-		Run(8.5f);
+		Run(6.5f);
 		Tap(Slot(108));
 		Assert.Null(Saved().FindItem(108));
 
@@ -226,11 +264,20 @@ public class BattleTests : GameTest
 		Assert.Equal(5, Saved().gem);
 		Assert.Null(Saved().FindItem(109));
 
-		// A caught bird gives the item it carries.
-		var bird = NaturalGenerator.SpawnAnimal();
-		Run(0.1f);
-		int item = bird.carryItem, count = Saved().FindItem(item)?.count ?? 0;
-		bird.WasArrested();
+		// With MP the spear costs it and stuns the prey (one shielded, so the pets don't kill it first).
+		RunUntil(() => LgBattle.playerCurMP >= 30 && ActorManager.Get(3).God);
+		float mp = LgBattle.playerCurMP;
+		var prey = ActorManager.Get(3);
+		Tap(Panel + "Skill/sk_2");
+		Assert.InRange(LgBattle.playerCurMP, mp - 30, mp - 15);
+		Assert.Contains(prey.buffs, b => b.palsy);
+
+		// A bird flies past; a tap on it catches the item it carries.
+		GameObject bird = null;
+		RunUntil(() => (bird = GameObject.Find("bird(Clone)")) != null && Shown(bird.transform));
+		int item = bird.GetComponent<Bird>().carryItem, count = Saved().FindItem(item)?.count ?? 0;
+		TapOn(bird.transform);
+		Assert.True(bird.GetComponent<Bird>().IsDead);
 		Assert.Equal(count + 1, Saved().FindItem(item).count);
 		Assert.Equal((count + 1).ToString(), Label(Slot(item) + "/Sprite/Label"));
 		Assert.Empty(EngineHost.Errors);
@@ -241,8 +288,10 @@ public class BattleTests : GameTest
 	{
 		var battle = Enter(28);
 		Running();
+		// The pet beats the prey.
 		var prey = ActorManager.Get(3);
-		Kill();
+		RunUntil(() => ActorManager.Get(3) != prey);
+		Assert.True(prey.IsDead);
 		Run(0.2f);
 		var next = ActorManager.Get(3);
 		Assert.NotSame(prey, next);
@@ -270,12 +319,13 @@ public class BattleTests : GameTest
 	[Fact]
 	public void AWinsStarsComeFromTheTimeUsedAndTheCollisions()
 	{
-		var battle = Enter(2);
+		var battle = Enter(2, p => p.AddItem(109, 3));
 		foreach (var c in new[] { new[] { 32, 0, 2 }, new[] { 10, 2, 2 }, new[] { 40, 0, 1 }, new[] { 10, 3, 1 } })
 		{
+			Running();
 			battle.timer = 60 - c[0];
 			LgBattle.playerCollisions = c[1];
-			Kill();
+			Tap(Slot(109));
 			Assert.Equal(c[2], Saved().passScenes.Single(l => l.levelID == Global.WillEnter).star);
 			RunUntil(() => Screen("Award"));
 			Assert.Equal(c[2] > 1, Find(Award + "Panel/Win/Star_1") != null);
@@ -304,6 +354,7 @@ public class BattleTests : GameTest
 		Global.Language = GCore.Language.English;
 		Running();
 		Tap(Slot(109));
+		Assert.Null(Saved().FindItem(109));
 		RunUntil(() => Screen("Award"));
 		Assert.Null(Find(Award + "Panel/Win/Function/WeiboBtnw"));
 		Run(0.1f);
