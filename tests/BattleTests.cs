@@ -78,6 +78,31 @@ public class BattleTests : GameTest
 		Run(1f);
 	}
 
+	// A player who dodges: a swipe up as a barrier comes within a unit ahead of the pet, down as a
+	// cavern does, made of the finger's moves that FingerGestures sends the scene's gesture handler.
+	bool dodging = true;
+	protected override void Frame()
+	{
+		base.Frame();
+		var pet = ActorManager.Get(0);
+		if (!dodging || pet == null || pet.ai.CurrentBehavior != AI.Behavior.Running)
+			return;
+		var near = EngineHost.Roots.Where(g => g.activeSelf).Select(g => g.GetComponent<Obstacle>())
+			.FirstOrDefault(o => o != null && Math.Abs(pet.transform.InverseTransformPoint(o.transform.position).z - 1) < 0.5f);
+		if (near != null && near != dodged)
+			Swipe(near.type == Obstacle.Type.Barrier ? 50 : -50);
+		dodged = near;
+	}
+	Obstacle dodged;
+
+	void Swipe(float y)
+	{
+		var gestures = GameObject.Find("Gestures");
+		gestures.SendMessage("OnFingerMove", new FingerMotionEvent { Phase = FingerMotionPhase.Started, Position = new Vector2(400, 240) });
+		gestures.SendMessage("OnFingerMove", new FingerMotionEvent { Phase = FingerMotionPhase.Updated, Position = new Vector2(400, 240 + y) });
+		gestures.SendMessage("OnFingerUp", new FingerUpEvent());
+	}
+
 	// A player who passed level 1 (changed by setup and saved) goes from the title screen to the
 	// lobby and enters the level through its entry box, which a tap on the level's map point opens.
 	LgBattle Enter(int level, Action<PlayerInfo> setup = null)

@@ -73,7 +73,7 @@ public abstract class GameTest : IDisposable
 			new GameObject("root").transform.parent = new GameObject("SceneRoot") { transform = { parent = new GameObject("xuanguan").transform } }.transform;
 	}
 
-	void Frame()
+	protected virtual void Frame()
 	{
 		EngineHost.Frame(Step);
 		if (Camera.main != levelCamera && (levelCamera = Camera.main) != null)
