@@ -22,7 +22,8 @@ public class BattleTests : GameTest
 	// What a level scene holds once it has loaded. The lobby: a point for each level on the map,
 	// in front of the camera, and the map's gesture handler. A level: the ground (a tube of radius
 	// 6.228 around the x axis, as the code's rays and places imply), start places on it, the pets
-	// behind the prey; the camera's control; the generators; the gesture handler.
+	// behind the prey; the camera, turned down to the pet that CamControl sets it above and behind,
+	// and its control; the generators; the gesture handler.
 	protected override void BuildLevel(string name)
 	{
 		base.BuildLevel(name);
@@ -48,7 +49,9 @@ public class BattleTests : GameTest
 		var cache = new GameObject("BattleResCache").AddComponent<BattleResCache>();
 		cache.ogrePos = Place(0);
 		cache.startingPos = new[] { Place(-20), Place(-25), Place(-30) };
-		GameObject.Find("Main Camera").AddComponent<CamControl>();
+		var cam = GameObject.Find("Main Camera");
+		cam.transform.rotation = Quaternion.AngleAxis(20, Vector3.right);
+		cam.AddComponent<CamControl>();
 		var root = new GameObject("SceneRoot");
 		root.AddComponent<ObstacleGenerator>();
 		root.AddComponent<NaturalGenerator>();
@@ -70,11 +73,12 @@ public class BattleTests : GameTest
 		return p.z > 0 && p.x > 0 && p.x < UnityEngine.Screen.width && p.y > 0 && p.y < UnityEngine.Screen.height;
 	}
 
-	// A tap where a 3D object shows, as FingerGestures sends it to the scene's gesture handler.
-	void TapOn(Transform target)
+	// Taps where a 3D object shows, as FingerGestures sends them to the scene's gesture handler.
+	void TapOn(Transform target, int taps = 1)
 	{
 		Assert.True(Shown(target));
-		GameObject.Find("Gestures").SendMessage("OnTap", new TapGesture { Position = Camera.main.WorldToScreenPoint(target.position) });
+		for (int i = 0; i < taps; i++)
+			GameObject.Find("Gestures").SendMessage("OnTap", new TapGesture { Position = Camera.main.WorldToScreenPoint(target.position) });
 		Run(1f);
 	}
 
@@ -160,7 +164,10 @@ public class BattleTests : GameTest
 		RunUntil(() => hp.value < 1, 5);
 		Assert.Equal(prey.CurHP / 60f, hp.value, 3);
 
-		RunUntil(() => prey.IsDead, 10);
+		// Asked to, the player taps the pet: each tap quickens its strikes, from one in 1.3 s.
+		Assert.NotNull(Find(Panel + "ClickPlayer"));
+		TapOn(pet.transform, 10);
+		Assert.True(prey.IsDead);
 		Assert.Equal(AI.Behavior.Win, pet.ai.CurrentBehavior);
 		var saved = Saved();
 		Assert.Equal(3, saved.passScenes.Single(l => l.levelID == 2).star);
