@@ -312,6 +312,23 @@ public class BattleTests : GameTest
 		Assert.True(bird.GetComponent<Bird>().IsDead);
 		Assert.Equal(count + 1, Saved().FindItem(item).count);
 		Assert.Equal((count + 1).ToString(), Label(Slot(item) + "/Sprite/Label"));
+		// The player's swipes kept the pet clear of the obstacles; without them it runs into one:
+		// the crash counts, costs the role's MP and knocks the pet back, which then gets past it.
+		Assert.Equal(0, LgBattle.playerCollisions);
+		dodging = false;
+		var pet = ActorManager.Get(0);
+		float end = Time.time + 30;
+		Vector3 at;
+		do
+		{
+			mp = LgBattle.playerCurMP;
+			at = pet.transform.position;
+			Run(Step);
+		} while (LgBattle.playerCollisions == 0 && Time.time < end);
+		Assert.Equal(1, LgBattle.playerCollisions);
+		Assert.Equal(Math.Max(0, mp - pet.property.collConsumeMP), LgBattle.playerCurMP, 3);
+		Assert.True(pet.transform.InverseTransformPoint(at).z > 0.3f);
+		RunUntil(() => pet.ai.CurrentBehavior == AI.Behavior.Jumping || pet.ai.CurrentBehavior == AI.Behavior.Climbing);
 		Assert.Empty(EngineHost.Errors);
 	}
 
