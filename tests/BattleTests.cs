@@ -185,6 +185,24 @@ public class BattleTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// Level 1 teaches the dodge: as a cavern nears, time slows to a tenth and the prompt to swipe
+	// down shows; the swipe under the cavern passes the lesson and time runs on.
+	[Fact]
+	public void TheFirstLevelTeachesTheSwipeDownUnderACavern()
+	{
+		Enter(1);
+		Running();
+		RunUntil(() => Find("Battle_UI/Camera/Anchor/G_DodgeDown") != null);
+		Assert.Equal(0.1f, Time.timeScale);
+		for (int i = 0; i < 3000 && !RookieGuide.IsPass(RookieGuide.Phase.DodgeDown); i++)
+			Run(Step);
+		Assert.Equal(AI.Behavior.Climbing, ActorManager.Get(0).ai.CurrentBehavior);
+		Assert.Null(Find("Battle_UI/Camera/Anchor/G_DodgeDown"));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(0, LgBattle.playerCollisions);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	[Fact]
 	public void PauseAndTheMenuStopTheClockSetSoundAndMusicAndRestartOrLeave()
 	{
