@@ -164,7 +164,8 @@ public class BattleTests : GameTest
 		RunUntil(() => hp.value < 1, 5);
 		Assert.Equal(prey.CurHP / 60f, hp.value, 3);
 
-		// Asked to, the player taps the pet: each tap quickens its strikes, from one in 1.3 s.
+		// Asked to, the player taps the pet: each tap quickens its strikes (untapped one in 1.3 s),
+		// so ten bring the prey down within a second.
 		Assert.NotNull(Find(Panel + "ClickPlayer"));
 		TapOn(pet.transform, 10);
 		Assert.True(prey.IsDead);
