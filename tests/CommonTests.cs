@@ -105,6 +105,12 @@ public class CommonTests
 		Assert.Equal(-1, p.usedPets[0]);
 		Assert.Equal(1, p.UsedPetsCount);
 		Assert.Equal(1, p.FindIndexRole(1003));
+		// A first pet never takes uid 0, which marks an empty battle slot.
+		for (int i = 0; i < 20000; i++)
+		{
+			p.holdPets.Clear();
+			Assert.NotEqual(0, p.GenPets(1001, 100).uid);
+		}
 	}
 
 	[Fact]

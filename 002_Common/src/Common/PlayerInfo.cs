@@ -209,11 +209,11 @@ namespace Common {
         public PetInfo GenPets( int roleID ) {
 			var info = new PetInfo ();
 			info.roleID = (ushort)roleID;
-			// Uids fall in holdPets.Count to holdPets.Count+2013 and are retried until unique; the
-			// loop never ends if every value in that range is already taken.
+			// Uids fall in holdPets.Count to holdPets.Count+2013 and are retried until unique and not 0
+			// (an empty battle slot); the loop never ends if every value in that range is already taken.
 			info.uid = holdPets.Count + rand.Next(2014);
 			info.birthday = DateTime.Now.Ticks;
-			while ( holdPets.Find ( pi => pi.uid == info.uid ) != null ) {
+			while ( info.uid == 0 || holdPets.Find ( pi => pi.uid == info.uid ) != null ) {
 				info.uid = holdPets.Count + rand.Next(2014);
 			}
 			holdPets.Add (info);
@@ -226,7 +226,7 @@ namespace Common {
 			info.uid = holdPets.Count + rand.Next(2014);
 			// Age is in hours; age 2 puts the birthday two hours before now.
 			info.birthday = (DateTime.Now - new TimeSpan(age,0,0)).Ticks;
-			while ( holdPets.Find ( pi => pi.uid == info.uid ) != null ) {
+			while ( info.uid == 0 || holdPets.Find ( pi => pi.uid == info.uid ) != null ) {
 				info.uid = holdPets.Count + rand.Next(2014);
 			}
 			holdPets.Add (info);
