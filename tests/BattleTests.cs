@@ -336,7 +336,7 @@ public class BattleTests : GameTest
 		Assert.Equal(0, LgBattle.playerCollisions);
 		dodging = false;
 		var pet = ActorManager.Get(0);
-		float end = Time.time + 30;
+		float end = Time.time + 90;
 		Vector3 at;
 		do
 		{

@@ -24,7 +24,7 @@ public abstract class GameTest : IDisposable
 			l.Start();
 			int port = ((IPEndPoint)l.LocalEndpoint).Port;
 			l.Stop();
-			server = GameServer.Start("http://127.0.0.1:" + port + "/", serverData = Path.Combine(Path.GetTempPath(), "game-server-" + port));
+			server = GameServer.Start("http://127.0.0.1:" + port + "/", serverData = Path.Combine(Path.GetTempPath(), "game-server-" + Guid.NewGuid().ToString("N")));
 			Environment.SetEnvironmentVariable("GAME_SERVER", "http://127.0.0.1:" + port);
 		}
 		Directory.CreateDirectory(dataDir);
