@@ -184,11 +184,11 @@ namespace UnityEngine
 			o -= center;
 			if (direction == 1) { o = new Vector3(o.y, o.x, o.z); d = new Vector3(d.y, d.x, d.z); }
 			if (direction == 2) { o = new Vector3(o.z, o.y, o.x); d = new Vector3(d.z, d.y, d.x); }
-			float half = Math.Max(height / 2f - radius, 0f), a = d.y * d.y + d.z * d.z, b = o.y * d.y + o.z * d.z, c = o.y * o.y + o.z * o.z - radius * radius;
+			float half = Math.Max(height / 2f - radius, 0f), a = d.y * d.y + d.z * d.z, b = o.y * d.y + o.z * d.z, c = o.y * o.y + o.z * o.z - radius * radius, q = b * b - a * c;
 			bool inside = c <= 0f && Math.Abs(o.x) <= half;
-			if (a > 1e-12f && b * b - a * c >= 0f && !inside)
+			if (a > 1e-12f && q >= 0f && !inside)
 			{
-				t = (-b - (float)Math.Sqrt(b * b - a * c)) / a;
+				t = (-b - (float)Math.Sqrt(q)) / a;
 				if (t >= 0f && Math.Abs(o.x + d.x * t) <= half) return true;
 			}
 			float t1, t2;
@@ -215,9 +215,10 @@ namespace UnityEngine
 				if ((layerMask & 1 << g.layer) != 0 && g.activeInHierarchy)
 					foreach (var c in g.comps.OfType<Collider>())
 					{
+						if (!c.enabled) continue;
 						float t;
 						var o = g.transform.InverseTransformPoint(origin);
-						if (!c.enabled || !c.Enter(o, g.transform.InverseTransformPoint(origin + direction) - o, out t) || t > best) continue;
+						if (!c.Enter(o, g.transform.InverseTransformPoint(origin + direction) - o, out t) || t > best) continue;
 						best = t;
 						hitInfo.point = origin + direction * t;
 						hitInfo.collider = c;

@@ -21,7 +21,8 @@ namespace UnityEngine
 		{
 			var server = Environment.GetEnvironmentVariable("GAME_SERVER");
 			url = Regex.Replace(url, "^[A-Za-z][A-Za-z0-9+.-]*://[^/?#]*", (string.IsNullOrEmpty(server) ? "http://127.0.0.1:8080" : server).TrimEnd('/'));
-			// Made on the caller's thread: Mono's configuration, read by the first request and the first save, breaks when two threads load it at once.
+			// Made on the caller's thread, so the configuration it reads is loaded there and not beside the game's own work (a save
+			// once failed at boot on Mono's configuration; not seen since).
 			var req = (HttpWebRequest)WebRequest.Create(url);
 			req.Proxy = null;
 			req.KeepAlive = false;
