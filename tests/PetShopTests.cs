@@ -74,6 +74,14 @@ public class PetShopTests : GameTest
 		Tap(Shop + "Wares/Ware" + ware + "/Toggle");
 	}
 
+	// Types a redeem code into the window that Setting's InputCode opens, and sends it.
+	void Redeem(string code)
+	{
+		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
+		Find("Setting_UI/Camera/Anchor/GemExchange_UI/Panel/Input").GetComponent<UIInput>().value = code;
+		Open("Setting_UI/Camera/Anchor/GemExchange_UI/Panel/OK", "ExchangedGiftBox");
+	}
+
 	[Fact]
 	public void FeedingAllPetsInThePigPenSpendsMeatUpToFullHunger()
 	{
@@ -218,13 +226,10 @@ public class PetShopTests : GameTest
 	[Fact]
 	public void ARedeemCodeFromTheSettingsGrantsItsExchangedGift()
 	{
-		const string window = "Setting_UI/Camera/Anchor/GemExchange_UI/Panel/";
 		File.WriteAllText(Path.Combine(serverData, "codes.txt"), "GIFT2026 Gift^For you^101|20;102|3;100|5\n");
 		Boot();
 		Open("Login_UI/Camera/Anchor/Panel/Setting", "Setting");
-		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
-		Find(window + "Input").GetComponent<UIInput>().value = "GIFT2026";
-		Open(window + "OK", "ExchangedGiftBox");
+		Redeem("GIFT2026");
 		var saved = Saved();
 		Assert.Equal(20, saved.hasMeatCount);
 		Assert.Equal(3, saved.coupon);
@@ -235,9 +240,7 @@ public class PetShopTests : GameTest
 		Tap("ExchangeGift_UI/Camera/Anchor/Panel/ReceiveBtn");
 		RunUntil(() => Screen("Setting"));
 		// The same code again has been redeemed.
-		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
-		Find(window + "Input").GetComponent<UIInput>().value = "GIFT2026";
-		Open(window + "OK", "ExchangedGiftBox");
+		Redeem("GIFT2026");
 		Assert.Equal("兑换码不存在或已经被兑换", Label("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/Label"));
 		Assert.Equal(5, Saved().gem);
 		Assert.Empty(EngineHost.Errors);
@@ -344,9 +347,7 @@ public class PetShopTests : GameTest
 		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
 		Tap(window + "/Panel/Close");
 		Assert.Null(Find(window));
-		Tap("Setting_UI/Camera/Anchor/Panel/Tab1/InputCode");
-		Find(window + "/Panel/Input").GetComponent<UIInput>().value = "x^y^100|5000";
-		Open(window + "/Panel/OK", "ExchangedGiftBox");
+		Redeem("x^y^100|5000");
 		Assert.Equal("兑换码不存在或已经被兑换", Label("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/Label"));
 		Open("ExchangeGift_UI/Camera/Anchor/MessageBox/Sprite/OK", "Setting");
 		var saved = Saved();
