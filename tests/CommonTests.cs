@@ -48,6 +48,7 @@ public class CommonTests
 		Assert.Equal(Role.Type.Boy, kid.type);
 		Assert.Equal(0f, kid.speed);
 		Assert.Equal(70, kid.blood);
+		Assert.Equal("t", kid.Clone().tips);
 		// A bad value leaves that field at its default and the row still counts.
 		var bad = loader.roles[1004];
 		Assert.Equal(Role.Type.Ogre, bad.type);
@@ -56,6 +57,12 @@ public class CommonTests
 		// Country keys are lower-cased, the first row of a key wins, empty keys are dropped.
 		Assert.Single(loader.countries);
 		Assert.Equal(86, loader.countries["cn"].code);
+	}
+
+	[Fact]
+	public void Md5GivesTheHexDigest()
+	{
+		Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Encrypt.Md5("abc"));
 	}
 
 	[Fact]

@@ -98,6 +98,7 @@ public class Role : IData
 		{
 			ID=this.ID,
 			name=this.name,
+			tips=this.tips,
 			type=this.type,
 			icon = this.icon,
 			model = this.model,

@@ -76,6 +76,7 @@ namespace Common
 			List<T> set = new List<T>();
 			TextReader reader = new StreamReader("./Data/" + file + ".txt");
 			string str = (string)reader.ReadToEnd();
+			reader.Close();
 			this.ParseText(file, set, str);
 			return set;
 		}

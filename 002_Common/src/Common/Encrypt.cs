@@ -11,7 +11,7 @@ namespace Common
             MD5CryptoServiceProvider m = new MD5CryptoServiceProvider();
             byte[] inbyte = System.Text.Encoding.UTF8.GetBytes(text);
             byte[] outbyte = m.ComputeHash(inbyte);
-            return System.Text.Encoding.UTF8.GetString(outbyte);
+            return BitConverter.ToString(outbyte).Replace("-", "").ToLower();
         }
 
         private static string __passWord = "PLACEHOLDER_XOR_KEY";
