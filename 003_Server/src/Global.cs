@@ -80,7 +80,7 @@ public static class Global
         }
         set
         {
-            muteSound = value ? 1 : 0;
+            muteSound = value ? 0 : 1;
             ES2.Save(muteSound, "__THE_CROODS_GAME__MuteSound");
         }
     }
@@ -96,7 +96,7 @@ public static class Global
         }
         set
         {
-             muteMusic = value ? 1 : 0;
+             muteMusic = value ? 0 : 1;
              ES2.Save(muteMusic, "__THE_CROODS_GAME__MuteMusic");
         }
     }

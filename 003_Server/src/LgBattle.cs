@@ -951,13 +951,13 @@ public class LgBattle : MonoBehaviour
 	{
 		if (UIToggle.current.value)
         {
-            Global.MuteSound = true;
+            Global.MuteSound = false;
 			UIToggle.current.transform.FindChild("Background").gameObject.SetActive(false);
             UIToggle.current.transform.FindChild("Checkmark").gameObject.SetActive(true);
         }
         else
         {
-            Global.MuteSound = false;
+            Global.MuteSound = true;
 			UIToggle.current.transform.FindChild("Background").gameObject.SetActive(true);
             UIToggle.current.transform.FindChild("Checkmark").gameObject.SetActive(false);
         }
@@ -977,13 +977,13 @@ public class LgBattle : MonoBehaviour
 	{
 		if (UIToggle.current.value)
         {
-			Global.MuteMusic = true;
+			Global.MuteMusic = false;
 			UIToggle.current.transform.FindChild("Background").gameObject.SetActive(false);
             UIToggle.current.transform.FindChild("Checkmark").gameObject.SetActive(true);
         }
         else
         {
-            Global.MuteMusic = false;
+            Global.MuteMusic = true;
 			UIToggle.current.transform.FindChild("Background").gameObject.SetActive(true);
             UIToggle.current.transform.FindChild("Checkmark").gameObject.SetActive(false);
         }
