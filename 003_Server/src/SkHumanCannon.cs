@@ -11,7 +11,7 @@ public class SkHumanCannon : Skill {
 	/// </summary>
 	public override void Fire()
 	{
-		if(ActorManager.Get(3).gameObject == null){
+		if(ActorManager.Get(3) == null){
 			return;
 		}
 		
