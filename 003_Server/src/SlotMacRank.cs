@@ -40,7 +40,7 @@ public class SlotMacRank : MonoBehaviour
         }
         ++pageNum;
 
-        pageNum = Mathf.Min(pageNum, totalpage);
+        pageNum = Mathf.Max(0, Mathf.Min(pageNum, totalpage));
 
         FillFriendsPanel();
     }
