@@ -21,8 +21,8 @@ public class Engine : MonoBehaviour {
         float   d0 = (target - transform.position).sqrMagnitude;
 		float   d1 = movement.sqrMagnitude;
 		
-		// When d0 equals d1 result stays zero, so the ray starts near the origin.
-		if (d0 < d1) {
+		// Within one step of the target (d0 up to d1) the result is the target itself.
+		if (d0 <= d1) {
 			result = target;
 		} else if (d0 > d1) {
 			result = transform.position + movement;
