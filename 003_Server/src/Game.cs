@@ -226,7 +226,7 @@ public class Game : MonoBehaviour
         if (Global.OwnerInfo == null && !String.IsNullOrEmpty(info))
         {
             string[] attr = info.Split(new char[] {'$'});
-            if (attr != null && attr.Length > 0)
+            if (attr != null && attr.Length > 1)
             {
                 Global.OwnerInfo = new Friend();
                 Global.OwnerInfo.name = attr[0];
@@ -236,7 +236,7 @@ public class Game : MonoBehaviour
                 Global.OwnerInfo.passedLevel = Global.Host.passScenes.Count;
             }
 
-            if (Global.OwnerInfo.texture == null)
+            if (Global.OwnerInfo != null && Global.OwnerInfo.texture == null)
             {
                 WWW www = new WWW(Global.OwnerInfo.icon);
 
@@ -269,7 +269,7 @@ public class Game : MonoBehaviour
                     continue;
 
                 string[] attr = infos[i].Split(new char[] { '$' });
-                if (attr != null && attr.Length > 0)
+                if (attr != null && attr.Length > 4)
                 {
                     Friend f = new Friend();
                     f.name = attr[0];
@@ -299,7 +299,7 @@ public class Game : MonoBehaviour
 
         Global.Friends.Sort(delegate(Friend info1, Friend info2)
         {
-            return info1.petCount + info1.starCount > info2.petCount + info2.starCount ? -1 : 1;
+            return (info2.petCount + info2.starCount).CompareTo(info1.petCount + info1.starCount);
         });
 
         if (Game.CurrentSceneName == "Ranking")
