@@ -49,7 +49,8 @@ public class PathPointsAnim : MonoBehaviour {
                     {
                         // With curLevel 0 this gives -1, so no animation starts.
                         animPath = i - 1;
-                        index = points[animPath].begin;
+                        if (animPath >= 0)
+                            index = points[animPath].begin;
                         break;
                     }
                     else
