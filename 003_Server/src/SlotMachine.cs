@@ -483,9 +483,9 @@ public class SlotMachine : MonoBehaviour
                     if (row == 0)
                     {
                         int id = Random.Range(101, 109);
-                        // The padding symbol must differ from the result's top symbol. isRepeat is
-                        // passed row, which is 0 here, rather than col.
-                        while (isRepeat(row, id) || (id == result.ids[col][row]))
+                        // The padding symbol must differ from the last two symbols of its reel and
+                        // from the result's top symbol.
+                        while (isRepeat(col, id) || (id == result.ids[col][row]))
                         {
                             id = Random.Range(101, 109);
                         }
