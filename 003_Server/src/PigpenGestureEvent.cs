@@ -61,6 +61,7 @@ public class PigpenGestureEvent : MonoBehaviour
             else if (Physics.Raycast(r, out hit, Camera.main.farClipPlane, (1 << LayerMask.NameToLayer("Player"))))
             {
                 DragDropPet pet = hit.collider.GetComponent<DragDropPet>();
+                if (pet == null) return;
                 Common.PetInfo info = Global.Host.FindFormHoldPets(pet.key);
 			    if (info == null || info.eggState)
 				    return;
@@ -95,7 +96,7 @@ public class PigpenGestureEvent : MonoBehaviour
                     if (Physics.Raycast(r, out hit, Camera.main.farClipPlane, (1 << LayerMask.NameToLayer("Player"))))
                     {
                         DragDropPet pet = hit.collider.GetComponent<DragDropPet>();
-                        if (LgPigpen.lastHit != pet)
+                        if (pet != null && LgPigpen.lastHit != pet)
                             pet.Drop();
                     }
                 }
