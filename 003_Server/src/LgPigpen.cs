@@ -181,7 +181,7 @@ public class LgPigpen : MonoBehaviour {
 			rtLabel.text = NGUITools.L("还剩：");
 			// Days are folded into hours, and zero parts are left out. Example: 1 day, 2 h, 0 min,
 			// 5 s shows as 26小时5秒.
-			if (r.Hours > 0)
+			if (r.Hours > 0 || r.Days > 0)
 				rtLabel.text += (r.Hours + r.Days * 24) + NGUITools.L("小时");
 			
 			if (r.Minutes > 0)
@@ -434,7 +434,7 @@ public class LgPigpen : MonoBehaviour {
 			GameObject spawner = GameObject.Find("Spawner" + i);
 			// DestroyImmediate is used so the old model is gone before SpawnPet adds the new child
 			// in the same frame.
-			for (int k = 0; k < spawner.transform.childCount; ++k)
+			for (int k = spawner.transform.childCount - 1; k >= 0; --k)
 				GameObject.DestroyImmediate(spawner.transform.GetChild(k).gameObject);
 			
 			Transform t = hungerRoot.FindChild("HungerT"+i);
@@ -481,7 +481,7 @@ public class LgPigpen : MonoBehaviour {
 					UILabel rtLabel = t.FindChild("Time").GetComponent< UILabel >();
 					TimeSpan r = TimeSpan.FromSeconds(Global.Host.holdPets[m].Remaining(seconds));
 					rtLabel.text = NGUITools.L("还剩：");
-					if (r.Hours > 0) rtLabel.text += (r.Hours + r.Days * 24) + NGUITools.L("小时");
+					if (r.Hours > 0 || r.Days > 0) rtLabel.text += (r.Hours + r.Days * 24) + NGUITools.L("小时");
 					if (r.Minutes > 0) rtLabel.text += r.Minutes + NGUITools.L("分");
 					if (r.Seconds > 0) rtLabel.text += r.Seconds + NGUITools.L("秒");
 					
