@@ -70,6 +70,7 @@ public class HUDText : MonoBehaviour {
 	public float            offsetScale = 1f;
 
     private Transform trackObject;
+    private Vector3 trackPosition;
     private int number = 0;
     public Color color = Color.white;
 
@@ -87,6 +88,7 @@ public class HUDText : MonoBehaviour {
 		
 		textMeshs = transform.GetComponentInChildren<TextMesh>();
 		textMeshs.text = number.ToString();
+		textMeshs.color = color;
 		
 		movementStart = Time.realtimeSinceStartup;
 
@@ -131,9 +133,10 @@ public class HUDText : MonoBehaviour {
 		} else {
             if (trackObject != null)
             {
-                transform.position = trackObject.position;
+                trackPosition = trackObject.position;
                 transform.up = trackObject.up;
             }
+            transform.position = trackPosition;
             Vector3 offset = transform.up * Mathf.Max(0, entOffset.y);
             offset.x = entOffset.x;
             transform.localPosition += offset;
@@ -155,6 +158,7 @@ public class HUDText : MonoBehaviour {
         HUDText h = obj.GetComponent<HUDText>();
         h.color = color;
         h.trackObject = track;
+        h.trackPosition = track.position;
         h.number = num;
         h.entOffset.x = UnityEngine.Random.Range(-0.5f, 0.5f);
 
