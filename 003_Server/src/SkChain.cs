@@ -41,10 +41,12 @@ public class SkChain : Skill
         {
             bind = this.transform;
         }
-        // The shot's tail is moved onto the caster's bind point so the chain starts at the caster.
+        // The shot's tail is moved onto the caster's bind point so the chain starts at the caster;
+        // the shot destroys it with itself.
         Transform tran = Helper.Search(proj.transform, TailBind);
         if (tran != null)
         {
+            proj.tail = tran;
             tran.transform.parent = bind;
             tran.transform.localPosition = Vector3.zero;
             tran.transform.localRotation = Quaternion.identity;

@@ -4,6 +4,7 @@ public class SkChainShot : MonoBehaviour
 {
 	public Skill emitter;
 	public GameObject target;
+	public Transform tail;
 	public float speed=1f;
 	float lifeTime;
 	float time;
@@ -48,6 +49,11 @@ public class SkChainShot : MonoBehaviour
 		if(Engine.CastGround(ref curPt)) {
 			front.position = curPt;
 		}
+	}
+
+	void OnDestroy() {
+		if(tail != null)
+			Destroy(tail.gameObject);
 	}
 
 }
