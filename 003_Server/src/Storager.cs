@@ -41,7 +41,7 @@ public static class AnalogServer {
         {
             try
             {
-                string backXml = ES2.Load<string>("_THE_CROODS_");
+                string backXml = ES2.Load<string>("_THE_CROODS_?encrypt=true");
                 o = Serialize.DeserializeObjectXml<T>(backXml);
                 return 1;
             }
