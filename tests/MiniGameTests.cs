@@ -289,19 +289,20 @@ public class MiniGameTests : GameTest, IDisposable
 		Post("share", "user=" + SystemInfo.deviceUniqueIdentifier + "&username=Dee&bonus=5");
 		Post("shareguesscup", "user=rival-guess-" + Guid.NewGuid().ToString("N") + "&username=Cy&level=9");
 		string today = DateTime.Now.ToString("yyyy-MM-dd");
-		EnterGuessCup(4, p => { p.guessTimes = 0; p.lastGuessDate = today; p.gem = 5; });
+		EnterGuessCup(4, p => { p.guessTimes = 0; p.lastGuessDate = today; p.gem = 5; p.hasMeatCount = 0; });
 		Assert.Equal("Dee", Global.Host.username);
 		Assert.Equal("免费次数已用完，继续将花费钻石。", Label(Guess + "Label"));
 		Assert.Null(Find(Guess + "RemainLab"));
 		Assert.Equal(NGUITools.L("本次消耗：") + 5 + " " + NGUITools.L("钻石"), Label(Guess + "ConsumeLab"));
 
-		// A player who has won five rounds plays level 6 and picks a wrong cup.
+		// A player who has won five rounds plays level 6 and picks a wrong cup: the try is paid, the level's meat not won.
 		var makers = Find("UIRoot").GetComponent<CupMakers>();
 		makers.level = 6;
 		var lucky = PlayARound();
 		Pick(makers.cups.First(c => c != lucky));
 		Assert.Null(Find("bait"));
 		Assert.Equal(0, Saved().gem);
+		Assert.Equal(0, Saved().hasMeatCount);
 		Assert.Equal(-1, Saved().guessTimes);
 		RunUntil(() => Find(Guess + "StartBtn") != null, 5);
 		Assert.Equal(6, makers.level);

@@ -199,7 +199,7 @@ public class CupMakers : MonoBehaviour
 
 		Global.Host.guessTimes --;
 
-		UpdatePlayerData(Global.Host.guessTimes, level);
+		UpdatePlayerData(Global.Host.guessTimes, level, luckCup == c.uid);
 		
 		if (Global.Host.guessTimes > 0)
 		{
@@ -430,7 +430,7 @@ public class CupMakers : MonoBehaviour
 		}
 	}
 
-	private static void UpdatePlayerData(int guessTimes, int level)
+	private static void UpdatePlayerData(int guessTimes, int level, bool won = false)
 	{
 		PlayerInfo info;
 		if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out info) > 0)
@@ -446,19 +446,19 @@ public class CupMakers : MonoBehaviour
 				}
 
 				GuessInfo gi = AssetLoader.Instance.guessLevel[level];
-				if (gi.awardMeat > 0)
+				if (won && gi.awardMeat > 0)
 				{
 					Global.Host.hasMeatCount += gi.awardMeat;
 				}
-				else if (gi.awardItem > 0)
+				else if (won && gi.awardItem > 0)
 				{
 					Global.Host.AddItem(gi.awardItem, 1);
 				}
-				else if (gi.awardGem > 0)
+				else if (won && gi.awardGem > 0)
 				{
 					Global.Host.gem += gi.awardGem;
 				}
-				else if (gi.awardPet > 0)
+				else if (won && gi.awardPet > 0)
 				{
 					Global.Host.GenPets(gi.awardPet);
 					
