@@ -405,7 +405,7 @@ public class CupMakers : MonoBehaviour
 
 	private static void CaleGuessTimes()
 	{
-		string[] v_dStr = Global.Host.lastGuessDate.Split('-');
+		string[] v_dStr = (Global.Host.lastGuessDate ?? string.Empty).Split('-');
 		try
 		{	
 			if (!string.IsNullOrEmpty(Global.Host.lastGuessDate))
