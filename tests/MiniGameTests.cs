@@ -425,6 +425,9 @@ public class MiniGameTests : GameTest, IDisposable
 		Assert.Equal("Dan", Label(net + "Player0/Name"));
 		Tap(net + "Prev");
 		Assert.Equal("Cy", Label(net + "Player0/Name"));
+		// Back in the lobby, friends whose levels have no node on the map are left off it.
+		Tap("Ranking_UI/Camera/Anchor/Panel/Close");
+		RunUntil(() => Screen("Lobby"));
 		Assert.Empty(EngineHost.Errors);
 	}
 

@@ -304,10 +304,10 @@ public class LgLobby : MonoBehaviour
             }
             else
             {
-                // Without an anniu_02 button the node must hold anniu_01, else the find returns
-                // null.
+                // Without an anniu_02 button the picture is the anniu_01 one; a node with neither
+                // (an endless button, or no node) shows no friend.
                 nodeRoot = sceneRoot.FindChild("node" + level + "/anniu_01/picture");
-                if (!nodeRoot.gameObject.activeSelf)
+                if (nodeRoot != null && !nodeRoot.gameObject.activeSelf)
                 {
                     nodeRoot.gameObject.SetActive(true);
                     nodeRoot.GetComponent<MeshRenderer>().material.mainTexture = Global.Friends[i].texture;
