@@ -318,13 +318,13 @@ public class LgLobby : MonoBehaviour
 
     /// <summary>
     /// Fills Item0..Item4 in order with held items of the tool-bar types, then hides the unused
-    /// slots. More than 5 such items would look for slots that do not exist.
+    /// slots. Such items past the fifth are not shown, as there are only 5 slots.
     /// </summary>
     void InitItems()
     {
         var bar = transform.FindChild("Camera/Anchor/Panel/RightBar");
         var tabButton = 0;
-        for (int i = 0; i < Global.Host.holdItems.Count; ++i)
+        for (int i = 0; i < Global.Host.holdItems.Count && tabButton < 5; ++i)
         {
             var info = Global.Host.holdItems[i];
 
