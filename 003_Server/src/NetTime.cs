@@ -12,11 +12,14 @@ public class NetTime : MonoBehaviour {
 	/// </summary>
 	public static int Code;
 	
+	/// <summary>
+	/// The fetched server date (midnight) once Code is 1; the device clock before a reply or after a failure.
+	/// </summary>
 	public static DateTime Now
 	{
 		get
 		{
-			return DateTime.Now;
+			return Code == 1 ? now : DateTime.Now;
 		}
 	}
 	
