@@ -362,6 +362,21 @@ public class MiniGameTests : GameTest, IDisposable
 	}
 
 	[Fact]
+	public void TheArenasFreeTriesComeBackOnTheNextCalendarDay()
+	{
+		Rival("Eve", (1 << 16) + 1002);
+		// Yesterday's five tries, the last a second before midnight.
+		long lastNight = DateTime.Today.AddSeconds(-1).Ticks;
+		EnterArena(p => { p.challengeNumberDay = 5; p.challengeLastDate = lastNight; });
+		Assert.Equal(0, Saved().challengeNumberDay);
+		// The day kept is the server's date (the server stand-in's today).
+		Assert.Equal(DateTime.Today.Ticks, Saved().challengeLastDate);
+		Assert.Equal(NGUITools.L("今日还可挑战") + "[f000f0] 5 [-]" + NGUITools.L("次"), Label(Arena + "Label"));
+		Assert.Null(Find(Arena + "AddChalleBtn"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
 	public void AWonPkFightSendsTheResultAndBringsTheNewRanksBack()
 	{
 		string cid = Rival("Cid", (0 << 16) + 1003);

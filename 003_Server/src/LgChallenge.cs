@@ -14,7 +14,7 @@ public class LgChallenge : MonoBehaviour
         http.GET("http://203.0.113.10:8080/ServerPayment/get_nova", "OnUpdateNova");
 
         System.DateTime dt = new System.DateTime(Global.Host.challengeLastDate);
-        int delayDay = (int)(NetTime.Now - dt).TotalDays;
+        int delayDay = (int)(NetTime.Now.Date - dt.Date).TotalDays;
 
         if (delayDay > 0)
         {
@@ -25,6 +25,7 @@ public class LgChallenge : MonoBehaviour
                 Global.Host.challengeNumberDay = 0;
                 Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
                 AnalogServer.WriteObjectToCache(Global.Host);
+                UpdateRemainChalleCount();
             }
         }
     }
