@@ -176,6 +176,8 @@ public class PetShopTests : GameTest
 	public void TheDailyRewardIsClaimedOnceTheGuideIsPassed()
 	{
 		PlayerPrefs.SetString("__THE_CROODS_GAME___Guide", "1");
+		// Yesterday's reward was claimed a second before midnight.
+		PlayerPrefs.SetString("__THE_CROODS_GAME___DailyTime", DateTime.Today.AddSeconds(-1).Ticks.ToString());
 		RookieGuide.Init();
 		Boot();
 		Open("Login_UI/Camera/Anchor/Panel/Start", "DailyAttendance");

@@ -63,7 +63,7 @@ public class LgDailyAttendance : MonoBehaviour
             if (!string.IsNullOrEmpty(tmpStr))
             {
                 System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-                int today = (int)(NetTime.Now - tmpDT).TotalDays;
+                int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
                 return today == 0;
             }
 
