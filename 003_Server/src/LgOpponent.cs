@@ -79,13 +79,13 @@ public class LgOpponent : MonoBehaviour
                 Global.Host = temp;
 
                 System.DateTime time = new System.DateTime(Global.Host.challengeLastDate);
-                // Whole days since challengeLastDate; the stored date moves to now only when at
-                // least one full day has passed, while challengeNumberDay is incremented on every
-                // entry.
-                int day = (int)(NetTime.Now - time).TotalDays;
+                // Calendar days since challengeLastDate; on a later day the stored date moves to now
+                // and the day's count starts again, then challengeNumberDay counts this entry.
+                int day = (int)(NetTime.Now.Date - time.Date).TotalDays;
                 if (day > 0)
                 {
                     Global.Host.challengeLastDate = NetTime.Now.Ticks;
+                    Global.Host.challengeNumberDay = 0;
                 }
                 Global.Host.challengeNumberDay++;
                 Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
