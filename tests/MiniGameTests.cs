@@ -463,10 +463,11 @@ public class MiniGameTests : GameTest, IDisposable
 		Tap(Lobby + "LeftBar/ScoreBtn");
 		RunUntil(() => Screen("Ranking") && Find("En_Ranking_UI/Camera/Anchor/Waitting_UI") != null);
 		const string net = "En_Ranking_UI/Camera/Anchor/Panel/Net/";
+		// The friends' tab is opened and paged on while the list is still loading.
+		Tap("En_Ranking_UI/Camera/Anchor/Panel/Rank1");
+		Tap("En_Ranking_UI/Camera/Anchor/Panel/Next");
 		FriendsArrive();
 		RunUntil(() => Find("En_Ranking_UI/Camera/Anchor/Waitting_UI") == null, 5);
-		Assert.Null(Find(net + "Player0"));
-		Tap("En_Ranking_UI/Camera/Anchor/Panel/Rank1");
 		Assert.Equal("Cy", Label(net + "Player0/Name"));
 		Assert.Equal("Level 8", Label(net + "Player0/Star/Label"));
 		Assert.Equal("3", Label(net + "Player0/Pet/Label"));

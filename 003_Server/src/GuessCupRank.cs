@@ -23,7 +23,7 @@ public class GuessCupRank : MonoBehaviour
 		int v_NumPage = GuessCupGlobal.gamblers.Count / 4;
 		if ((GuessCupGlobal.gamblers.Count % 4) == 0) v_NumPage--;
 
-		if (pageNum == v_NumPage) return;
+		if (pageNum >= v_NumPage) return;
 
 		pageNum ++;
 		pageNum = Mathf.Min(pageNum, v_NumPage);

@@ -220,7 +220,7 @@ public class LgEnRanking : MonoBehaviour
             sumPage--;
         }
         
-        if (pageNum == sumPage)
+        if (pageNum >= sumPage)
         {
             return;
         }
