@@ -289,19 +289,20 @@ public class MiniGameTests : GameTest, IDisposable
 		Post("share", "user=" + SystemInfo.deviceUniqueIdentifier + "&username=Dee&bonus=5");
 		Post("shareguesscup", "user=rival-guess-" + Guid.NewGuid().ToString("N") + "&username=Cy&level=9");
 		string today = DateTime.Now.ToString("yyyy-MM-dd");
-		EnterGuessCup(4, p => { p.guessTimes = 0; p.lastGuessDate = today; p.gem = 5; });
+		EnterGuessCup(4, p => { p.guessTimes = 0; p.lastGuessDate = today; p.gem = 5; p.hasMeatCount = 0; });
 		Assert.Equal("Dee", Global.Host.username);
 		Assert.Equal("免费次数已用完，继续将花费钻石。", Label(Guess + "Label"));
 		Assert.Null(Find(Guess + "RemainLab"));
 		Assert.Equal(NGUITools.L("本次消耗：") + 5 + " " + NGUITools.L("钻石"), Label(Guess + "ConsumeLab"));
 
-		// A player who has won five rounds plays level 6 and picks a wrong cup.
+		// A player who has won five rounds plays level 6 and picks a wrong cup: the try is paid, the level's meat not won.
 		var makers = Find("UIRoot").GetComponent<CupMakers>();
 		makers.level = 6;
 		var lucky = PlayARound();
 		Pick(makers.cups.First(c => c != lucky));
 		Assert.Null(Find("bait"));
 		Assert.Equal(0, Saved().gem);
+		Assert.Equal(0, Saved().hasMeatCount);
 		Assert.Equal(-1, Saved().guessTimes);
 		RunUntil(() => Find(Guess + "StartBtn") != null, 5);
 		Assert.Equal(6, makers.level);
@@ -357,6 +358,21 @@ public class MiniGameTests : GameTest, IDisposable
 		Assert.Null(Find(opponent + "War1/Icon"));
 		Tap("Challenge_UI/Camera/Anchor/Opponent_UI/Close");
 		Assert.Null(Find("Challenge_UI/Camera/Anchor/Opponent_UI"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
+	public void TheArenasFreeTriesComeBackOnTheNextCalendarDay()
+	{
+		Rival("Eve", (1 << 16) + 1002);
+		// Yesterday's five tries, the last a second before midnight.
+		long lastNight = DateTime.Today.AddSeconds(-1).Ticks;
+		EnterArena(p => { p.challengeNumberDay = 5; p.challengeLastDate = lastNight; });
+		Assert.Equal(0, Saved().challengeNumberDay);
+		// The day kept is the server's date (the server stand-in's today).
+		Assert.Equal(DateTime.Today.Ticks, Saved().challengeLastDate);
+		Assert.Equal(NGUITools.L("今日还可挑战") + "[f000f0] 5 [-]" + NGUITools.L("次"), Label(Arena + "Label"));
+		Assert.Null(Find(Arena + "AddChalleBtn"));
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -424,6 +440,9 @@ public class MiniGameTests : GameTest, IDisposable
 		Assert.Equal("Dan", Label(net + "Player0/Name"));
 		Tap(net + "Prev");
 		Assert.Equal("Cy", Label(net + "Player0/Name"));
+		// Back in the lobby, friends whose levels have no node on the map are left off it.
+		Tap("Ranking_UI/Camera/Anchor/Panel/Close");
+		RunUntil(() => Screen("Lobby"));
 		Assert.Empty(EngineHost.Errors);
 	}
 
@@ -444,10 +463,11 @@ public class MiniGameTests : GameTest, IDisposable
 		Tap(Lobby + "LeftBar/ScoreBtn");
 		RunUntil(() => Screen("Ranking") && Find("En_Ranking_UI/Camera/Anchor/Waitting_UI") != null);
 		const string net = "En_Ranking_UI/Camera/Anchor/Panel/Net/";
+		// The friends' tab is opened and paged on while the list is still loading.
+		Tap("En_Ranking_UI/Camera/Anchor/Panel/Rank1");
+		Tap("En_Ranking_UI/Camera/Anchor/Panel/Next");
 		FriendsArrive();
 		RunUntil(() => Find("En_Ranking_UI/Camera/Anchor/Waitting_UI") == null, 5);
-		Assert.Null(Find(net + "Player0"));
-		Tap("En_Ranking_UI/Camera/Anchor/Panel/Rank1");
 		Assert.Equal("Cy", Label(net + "Player0/Name"));
 		Assert.Equal("Level 8", Label(net + "Player0/Star/Label"));
 		Assert.Equal("3", Label(net + "Player0/Pet/Label"));
