@@ -20,7 +20,7 @@ public class LgDailyAttendance : MonoBehaviour
         if (!string.IsNullOrEmpty(tmpStr))
         {
             System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-            int today = (int)(NetTime.Now - tmpDT).TotalDays;
+            int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
 
             if (today == 1 || today == 0)
             {
