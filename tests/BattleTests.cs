@@ -436,6 +436,9 @@ public class BattleTests : GameTest
 		Assert.Equal(3, Global.WillEnter);
 		var battle = Find("Battle_UI").GetComponent<LgBattle>();
 		Running();
+		// The next level times its birds from its own start again: the first after 20 + 10 s.
+		Run(8);
+		Assert.Null(GameObject.Find("bird(Clone)"));
 		battle.timer = 2;
 		Run(0.1f);
 		Assert.Equal(Battle.Phase.Pause, Battle.CurrentPhase);

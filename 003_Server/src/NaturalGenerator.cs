@@ -33,8 +33,7 @@ public class NaturalGenerator : MonoBehaviour
 
     public static int catchTimes;
     /// <summary>
-    /// Static, so it survives scene reloads and is only built the first time Start finds a table
-    /// for the entered level.
+    /// Static, so SpawnAnimal can read it; Start builds it again from the entered level's table.
     /// </summary>
     private static AnimalSet animalSet;
     /// <summary>
@@ -46,14 +45,15 @@ public class NaturalGenerator : MonoBehaviour
 
     void Start()
     {
-        // Reset per level even though animalSet is kept, so the catch limit starts over.
+        // Reset per level, so the catch limit starts over.
         catchTimes = 0;
         Level level = Common.AssetLoader.Instance.levels.Find(l => { return l.ID == Global.WillEnter; });
         GameObject landscapeObj = Instantiate(Resources.Load(level.landscapes)) as GameObject;
         landscapeObj.transform.position = Vector3.zero;
         landscapeObj.transform.rotation = Quaternion.identity;
 
-        if(animalSet == null && Common.AssetLoader.Instance.animals.ContainsKey(Global.WillEnter))
+        animalSet = null;
+        if(Common.AssetLoader.Instance.animals.ContainsKey(Global.WillEnter))
         {
             animalSet = new AnimalSet();
             Animal animal = Common.AssetLoader.Instance.animals[Global.WillEnter];
