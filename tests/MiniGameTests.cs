@@ -500,10 +500,14 @@ public class MiniGameTests : GameTest, IDisposable
 		for (int i = 0; i < 31; i++)
 			record.addBet(5, 0);
 		Assert.Equal(30, Record.read().bets.Count);
-		PlayerPrefs.SetInt(PrizePool.PoolCacheName, 20);
+		PlayerPrefs.SetInt(PrizePool.PoolCacheName, 15);
 		typeof(SlotMacGlobal).TypeInitializer.Invoke(null, null);
 		Assert.Equal(30, SlotMacGlobal.record.bets.Count);
 
+		// A miss adds the bet to the saved pool.
+		Roll(999);
+		SlotMacGlobal.makers.onBet("me", 1, 5, 0);
+		Assert.Equal(20, PlayerPrefs.GetInt(PrizePool.PoolCacheName));
 		// A hit worth the whole pool (4 times 5) is not drawn.
 		Roll(80);
 		Assert.Equal(0, SlotMacGlobal.makers.onBet("me", 1, 5, 0).winnings);

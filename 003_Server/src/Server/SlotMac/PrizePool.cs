@@ -15,7 +15,7 @@ namespace Server.SlotMac
 		
 		public PrizePool()
 		{
-			
+			getAmount(true);
 		}
 		
 		// 获取当前的金币池总量
