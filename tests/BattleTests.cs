@@ -351,6 +351,21 @@ public class BattleTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// Big Boy's rope, in the first skill slot, pulls the prey back once when it arrives.
+	[Fact]
+	public void TheRopeGivesThePreyItsBuffOnce()
+	{
+		Enter(28, p => { p.usedPets[1] = p.GenPets(1004, 100).uid; p.skillSlot[0] = 1; });
+		Running();
+		RunUntil(() => LgBattle.playerCurMP >= 30);
+		var prey = ActorManager.Get(3);
+		Tap(Panel + "Skill/sk_1");
+		RunUntil(() => prey.buffs.Any(b => b.backOff), 5);
+		Run(0.5f);
+		Assert.Single(prey.buffs, b => b.backOff);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	[Fact]
 	public void AnEndlessLevelStartsAStrongerRoundForEachPreyAndPaysTheRoundsOnLeaving()
 	{

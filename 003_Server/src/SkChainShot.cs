@@ -7,6 +7,7 @@ public class SkChainShot : MonoBehaviour
 	public float speed=1f;
 	float lifeTime;
 	float time;
+	bool arrived;
 	Transform front;
 	
 	void Start()
@@ -25,10 +26,11 @@ public class SkChainShot : MonoBehaviour
 	
 	void Update() {		
 		time += Time.deltaTime;
-		// Clamping time keeps the lerp factor at 1 while a backOff buff keeps the object alive for
-		// its lifetime.
-		if(time > lifeTime)
+		// The buffs are given once, on arrival; after it the lerp factor stays at 1 while a backOff
+		// buff keeps the object alive for its lifetime.
+		if(time > lifeTime && !arrived)
 		{
+			arrived = true;
 			time = lifeTime;
 			target.SendMessage("OnTriggeredBuffs",emitter);
 			if(Common.AssetLoader.Instance.buffs.ContainsKey(emitter.property.BID)){
