@@ -69,9 +69,9 @@ public class SkStrikeT : Skill {
 				}
 			}
 		}else{
-			// The wait shrinks every frame in proportion to the speed-up, so clicking shortens the
+			// The wait shrinks over time in proportion to the speed-up, so clicking shortens the
 			// gap before the next strike.
-			fireWaittingTime -= initFireWaittingTime * (1- attackSpeed / initAttackSpeed);
+			fireWaittingTime -= initFireWaittingTime * (1- attackSpeed / initAttackSpeed) * Time.deltaTime;
 			if(fireTime < fireWaittingTime - initFireDelay){
 				fireTime += Time.deltaTime;
 			}else{
