@@ -458,6 +458,8 @@ public class BattleTests : GameTest
 		Run(0.1f);
 		Assert.Equal(Battle.Phase.Pause, Battle.CurrentPhase);
 		Tap(Box + "Cancel");
+		RunUntil(() => Battle.CurrentPhase == Battle.Phase.End, 5);
+		Assert.Equal(AI.Behavior.Lost, ActorManager.Get(0).ai.CurrentBehavior);
 		RunUntil(() => Screen("Award"));
 		Assert.NotNull(Find(Award + "Panel/Lose"));
 		Assert.Null(Find(Award + "Panel/Win"));
