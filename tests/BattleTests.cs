@@ -351,6 +351,21 @@ public class BattleTests : GameTest
 		Assert.Empty(EngineHost.Errors);
 	}
 
+	// Big Boy's rope, in the first skill slot, pulls the prey back once when it arrives.
+	[Fact]
+	public void TheRopeGivesThePreyItsBuffOnce()
+	{
+		Enter(28, p => { p.usedPets[1] = p.GenPets(1004, 100).uid; p.skillSlot[0] = 1; });
+		Running();
+		RunUntil(() => LgBattle.playerCurMP >= 30);
+		var prey = ActorManager.Get(3);
+		Tap(Panel + "Skill/sk_1");
+		RunUntil(() => prey.buffs.Any(b => b.backOff), 5);
+		Run(0.5f);
+		Assert.Single(prey.buffs, b => b.backOff);
+		Assert.Empty(EngineHost.Errors);
+	}
+
 	[Fact]
 	public void AnEndlessLevelStartsAStrongerRoundForEachPreyAndPaysTheRoundsOnLeaving()
 	{
@@ -436,10 +451,15 @@ public class BattleTests : GameTest
 		Assert.Equal(3, Global.WillEnter);
 		var battle = Find("Battle_UI").GetComponent<LgBattle>();
 		Running();
+		// The next level times its birds from its own start again: the first after 20 + 10 s.
+		Run(8);
+		Assert.Null(GameObject.Find("bird(Clone)"));
 		battle.timer = 2;
 		Run(0.1f);
 		Assert.Equal(Battle.Phase.Pause, Battle.CurrentPhase);
 		Tap(Box + "Cancel");
+		RunUntil(() => Battle.CurrentPhase == Battle.Phase.End, 5);
+		Assert.Equal(AI.Behavior.Lost, ActorManager.Get(0).ai.CurrentBehavior);
 		RunUntil(() => Screen("Award"));
 		Assert.NotNull(Find(Award + "Panel/Lose"));
 		Assert.Null(Find(Award + "Panel/Win"));
