@@ -342,6 +342,11 @@ public class Game : MonoBehaviour
                             Global.Host.username = name;
                             Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
                             AnalogServer.WriteObjectToCache(Global.Host);
+
+                            // The reply can come while the pig pen is open: its pets' egg states were
+                            // worked out on the replaced host, so they are worked out again on this one.
+                            if (Game.CurrentSceneName == "Pigpen" && Game.CurrentScene.uiRoot != null)
+                                Game.CurrentScene.uiRoot.SendMessage("UpdatePetAges");
                         }
                     }   
                 }
