@@ -70,7 +70,7 @@ namespace Server.SlotMac
 				odd = Matrix.get(hittedId).odds;
 				winnings = odd * bet;
 				
-				if (pool.getAmount(true) <= winnings)
+				if (pool.getAmount(false) <= winnings)
 				{
 					hittedId = 0;
 				}
