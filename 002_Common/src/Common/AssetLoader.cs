@@ -75,7 +75,7 @@ namespace Common
 		{
 			List<T> set = new List<T>();
 			TextReader reader = new StreamReader("./Data/" + file + ".txt");
-			string str = (string)reader.ReadToEnd();
+			string str = reader.ReadToEnd();
 			reader.Close();
 			this.ParseText(file, set, str);
 			return set;
