@@ -24,7 +24,7 @@ public partial class UVScroller1 : MonoBehaviour
         }
         // Offset grows with elapsed time and is never reset; at speed 0.1, ten seconds gives
         // offset 1.0, one full texture width.
-        System.Single offset = Time.time * scrollSpeed;
+        float offset = Time.time * scrollSpeed;
         this.renderer.material.SetTextureOffset("_MainTex", new Vector2(offset, 0));
     }
 
