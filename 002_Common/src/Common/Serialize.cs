@@ -51,8 +51,7 @@ namespace Common
 			settings.DtdProcessing = DtdProcessing.Prohibit;
 			settings.XmlResolver = null;
 			XmlReader xmlReader = XmlReader.Create(reader, settings);
-			object result = serializer.Deserialize(xmlReader);
-			return (T)result;
+			return (T)serializer.Deserialize(xmlReader);
 		}
 	}
 }
