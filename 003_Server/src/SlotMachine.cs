@@ -396,7 +396,7 @@ public class SlotMachine : MonoBehaviour
 
     void OnRouletteAnim(int col)
     {
-        List<Item> rmItc = new List<Item>();
+        List<Item> removedItems = new List<Item>();
         for (int i = 0; i < fruitArray[col].Count; i++)
         {
             if (roulettes[col].playing)
@@ -418,14 +418,14 @@ public class SlotMachine : MonoBehaviour
             // Symbols more than two tiles below tileY have scrolled out and are destroyed.
             if (fruitArray[col][i].sprite.transform.localPosition.y < tileY - tileHeight * 2)
             {
-                rmItc.Add(fruitArray[col][i]);
+                removedItems.Add(fruitArray[col][i]);
             }
         }
 
-        for (int i = 0; i < rmItc.Count; i++)
+        for (int i = 0; i < removedItems.Count; i++)
         {
-            Destroy(rmItc[i].sprite.gameObject);
-            fruitArray[col].Remove(rmItc[i]);
+            Destroy(removedItems[i].sprite.gameObject);
+            fruitArray[col].Remove(removedItems[i]);
         }
     }
 
