@@ -284,9 +284,9 @@ public class SlotMachine : MonoBehaviour
                 betRequest.bet = 0;
             }
             // The bet is capped so that three reels' worth never exceeds the balance.
-            if (betRequest.bet > Global.Host.hasMeatCount / 3)
+            if (betRequest.bet > Global.Host.hasMeatCount / Column)
             {
-                betRequest.bet = Global.Host.hasMeatCount / 3;
+                betRequest.bet = Global.Host.hasMeatCount / Column;
             }
             betLab.text = betRequest.bet.ToString();
             goldLab.text = (Global.Host.hasMeatCount - (betRequest.bet * Column)).ToString();
@@ -579,7 +579,7 @@ public class SlotMachine : MonoBehaviour
             {
                 Global.Host.gem += r.winnings;
             }
-            Global.Host.hasMeatCount -= betRequest.bet * 3;
+            Global.Host.hasMeatCount -= betRequest.bet * Column;
 
             Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
 
