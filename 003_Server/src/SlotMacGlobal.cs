@@ -27,7 +27,7 @@ public static class SlotMacGlobal
     /// </summary>
     public static float CalcAcceler(float v0, float vt, float distance)
     {
-        return (vt - v0) * (vt + v0) / (2 * distance); ;
+        return (vt - v0) * (vt + v0) / (2 * distance);
     }
 
     public static void SendBetMessage(SlotMachine obj)

@@ -185,7 +185,7 @@ public class SlotMachine : MonoBehaviour
     IEnumerator OnTextAnim()
     {
         // Large wins count up faster: 0.06s per unit above 5, otherwise 0.2s.
-        float delay = tempWinnerPaid > 5 ? 0.06f : 0.2f; ;
+        float delay = tempWinnerPaid > 5 ? 0.06f : 0.2f;
         while (tempWinnerPaid > 0)
         {
             yield return new WaitForSeconds(delay);
