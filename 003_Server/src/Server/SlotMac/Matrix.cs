@@ -99,12 +99,12 @@ namespace Server.SlotMac
 			//排序方法
 			public int compareTo(object o)
 			{
-				Elem rate = (Elem)o;
-				if (this.rate > rate.rate)
+				Elem other = (Elem)o;
+				if (this.rate > other.rate)
 				{
 					return 1;
 				}
-				else if (this.rate < rate.rate)
+				else if (this.rate < other.rate)
 				{
 					return -1;
 				}
