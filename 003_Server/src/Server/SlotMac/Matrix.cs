@@ -147,7 +147,7 @@ namespace Server.SlotMac
 			int[,] elements = new int[3, 3];
 			for (int r = 0; r < 3; r++)
 			{
-				for (int c = 0; c < 3; c++)
+				for (int c = 0; c < MaxColumn; c++)
 				{
 					// 第一个，决定命中的线，第二个，围绕命中的线
 					if (hittedId > 0 && line == r)
@@ -156,7 +156,7 @@ namespace Server.SlotMac
 						// 替换掉之前各行中与命中图标相同的图标
 						for (int rs = 0; rs < r; rs ++)
 						{
-							for (int cs = 0; cs < 3; cs ++)
+							for (int cs = 0; cs < MaxColumn; cs ++)
 							{
 								if (elements[rs, cs] == hittedId)
 								{
