@@ -71,8 +71,7 @@ namespace Server.SlotMac
                 try 
                 {
 					string jsonText = ES2.Load<string>(RecordCacheName);
-					Record json = Common.Serialize.DeserializeObjectXml<Record>(jsonText); 
-					return json; 
+					return Common.Serialize.DeserializeObjectXml<Record>(jsonText); 
                 }
                 catch (Exception ex)
                 {
