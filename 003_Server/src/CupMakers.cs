@@ -219,9 +219,9 @@ public class CupMakers : MonoBehaviour
 		}
 	}
 
-	private void SetTips(string world, string function)
+	private void SetTips(string tips, string function)
 	{
-		tipsLab.text = world;
+		tipsLab.text = tips;
 		TweenAlpha tween = tipsLab.GetComponent<TweenAlpha>();
 		tween.Reset();
 		tween.PlayForward();
