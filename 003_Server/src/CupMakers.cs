@@ -522,8 +522,8 @@ public class CupMakers : MonoBehaviour
 		GuessCupGlobal.ParseRank(result);
 
 		GameObject root = GameObject.Find("UIRoot");
-		Transform anchor = root.transform.FindChild("Camera/Anchor/Panel/RankBtn");
+		Transform rankBtn = root.transform.FindChild("Camera/Anchor/Panel/RankBtn");
 		
-		anchor.gameObject.SetActive((GuessCupGlobal.gamblers.Count > 0));
+		rankBtn.gameObject.SetActive((GuessCupGlobal.gamblers.Count > 0));
 	}
 }
