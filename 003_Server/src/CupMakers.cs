@@ -281,8 +281,8 @@ public class CupMakers : MonoBehaviour
 
 		if (rp == 0)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[0].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[1].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
@@ -302,8 +302,8 @@ public class CupMakers : MonoBehaviour
 		}
 		else if (rp == 1)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[2].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[1].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
@@ -323,8 +323,8 @@ public class CupMakers : MonoBehaviour
 		}
 		else if (rp == 2)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[0].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[2].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
