@@ -34,13 +34,13 @@ public class LgChallenge : MonoBehaviour
     {
         try
         {
-            string[] _array = result.Split('$');
-            if (_array != null && _array.Length > 1)
+            string[] parts = result.Split('$');
+            if (parts != null && parts.Length > 1)
             {
                 Transform t = transform.FindChild("Camera/Anchor/Panel/Arena");
                 UILabel lab = t.FindChild("NovaLab").GetComponent<UILabel>();
                 lab.gameObject.SetActive(true);
-                lab.text = "[aaea22]" + _array[0] + "[-]" + NGUITools.L("在竞技场连升") + _array[1] + NGUITools.L("名，成为竞技场新星");
+                lab.text = "[aaea22]" + parts[0] + "[-]" + NGUITools.L("在竞技场连升") + parts[1] + NGUITools.L("名，成为竞技场新星");
             }
         }
         catch (System.Exception e)
