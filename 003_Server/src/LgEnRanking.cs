@@ -101,7 +101,7 @@ public class LgEnRanking : MonoBehaviour
             playerNode.FindChild("Pet").gameObject.SetActive(false);
             Transform tf = playerNode.FindChild("Flag");
             tf.gameObject.SetActive(true);
-            UISprite ss = tf.GetComponent<UISprite>();
+            UISprite flagSprite = tf.GetComponent<UISprite>();
 
             string[] countries = new string[] { "jp", "us", "vg", "et", "fj" };
 
@@ -128,12 +128,12 @@ public class LgEnRanking : MonoBehaviour
                 lab.text = AssetLoader.Instance.countries[country].chName;
             }
 
-            ss.spriteName = country;
+            flagSprite.spriteName = country;
 
-            Transform pp = playerNode.FindChild("MaxPet");
-            pp.gameObject.SetActive(true);
+            Transform maxPetNode = playerNode.FindChild("MaxPet");
+            maxPetNode.gameObject.SetActive(true);
 
-            UISprite pet = pp.GetComponent<UISprite>();
+            UISprite pet = maxPetNode.GetComponent<UISprite>();
 
             if (Global.ArenaRank[j].MaxLevelPet != null)
             {
