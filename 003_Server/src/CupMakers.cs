@@ -219,9 +219,9 @@ public class CupMakers : MonoBehaviour
 		}
 	}
 
-	private void SetTips(string world, string function)
+	private void SetTips(string tips, string function)
 	{
-		tipsLab.text = world;
+		tipsLab.text = tips;
 		TweenAlpha tween = tipsLab.GetComponent<TweenAlpha>();
 		tween.Reset();
 		tween.PlayForward();
@@ -281,8 +281,8 @@ public class CupMakers : MonoBehaviour
 
 		if (rp == 0)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[0].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[1].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
@@ -302,8 +302,8 @@ public class CupMakers : MonoBehaviour
 		}
 		else if (rp == 1)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[2].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[1].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
@@ -323,8 +323,8 @@ public class CupMakers : MonoBehaviour
 		}
 		else if (rp == 2)
 		{
-			int sum = UnityEngine.Random.Range(0, 4);
-			if (sum > 1)
+			int roll = UnityEngine.Random.Range(0, 4);
+			if (roll > 1)
 			{
 				cups[0].MoveTo(interval, p.clockwise.ToArray(), null);
 				cups[2].MoveTo(interval, p.counterclockwise.ToArray(), this.gameObject);
@@ -522,8 +522,8 @@ public class CupMakers : MonoBehaviour
 		GuessCupGlobal.ParseRank(result);
 
 		GameObject root = GameObject.Find("UIRoot");
-		Transform anchor = root.transform.FindChild("Camera/Anchor/Panel/RankBtn");
+		Transform rankBtn = root.transform.FindChild("Camera/Anchor/Panel/RankBtn");
 		
-		anchor.gameObject.SetActive((GuessCupGlobal.gamblers.Count > 0));
+		rankBtn.gameObject.SetActive((GuessCupGlobal.gamblers.Count > 0));
 	}
 }

@@ -185,7 +185,7 @@ public class SlotMachine : MonoBehaviour
     IEnumerator OnTextAnim()
     {
         // Large wins count up faster: 0.06s per unit above 5, otherwise 0.2s.
-        float delay = tempWinnerPaid > 5 ? 0.06f : 0.2f; ;
+        float delay = tempWinnerPaid > 5 ? 0.06f : 0.2f;
         while (tempWinnerPaid > 0)
         {
             yield return new WaitForSeconds(delay);
@@ -284,9 +284,9 @@ public class SlotMachine : MonoBehaviour
                 betRequest.bet = 0;
             }
             // The bet is capped so that three reels' worth never exceeds the balance.
-            if (betRequest.bet > Global.Host.hasMeatCount / 3)
+            if (betRequest.bet > Global.Host.hasMeatCount / Column)
             {
-                betRequest.bet = Global.Host.hasMeatCount / 3;
+                betRequest.bet = Global.Host.hasMeatCount / Column;
             }
             betLab.text = betRequest.bet.ToString();
             goldLab.text = (Global.Host.hasMeatCount - (betRequest.bet * Column)).ToString();
@@ -396,7 +396,7 @@ public class SlotMachine : MonoBehaviour
 
     void OnRouletteAnim(int col)
     {
-        List<Item> rmItc = new List<Item>();
+        List<Item> removedItems = new List<Item>();
         for (int i = 0; i < fruitArray[col].Count; i++)
         {
             if (roulettes[col].playing)
@@ -418,14 +418,14 @@ public class SlotMachine : MonoBehaviour
             // Symbols more than two tiles below tileY have scrolled out and are destroyed.
             if (fruitArray[col][i].sprite.transform.localPosition.y < tileY - tileHeight * 2)
             {
-                rmItc.Add(fruitArray[col][i]);
+                removedItems.Add(fruitArray[col][i]);
             }
         }
 
-        for (int i = 0; i < rmItc.Count; i++)
+        for (int i = 0; i < removedItems.Count; i++)
         {
-            Destroy(rmItc[i].sprite.gameObject);
-            fruitArray[col].Remove(rmItc[i]);
+            Destroy(removedItems[i].sprite.gameObject);
+            fruitArray[col].Remove(removedItems[i]);
         }
     }
 
@@ -579,7 +579,7 @@ public class SlotMachine : MonoBehaviour
             {
                 Global.Host.gem += r.winnings;
             }
-            Global.Host.hasMeatCount -= betRequest.bet * 3;
+            Global.Host.hasMeatCount -= betRequest.bet * Column;
 
             Global.Host.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
 
