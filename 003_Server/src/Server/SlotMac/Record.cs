@@ -70,8 +70,8 @@ namespace Server.SlotMac
             {
                 try 
                 {
-					string jsonText = ES2.Load<string>(RecordCacheName);
-					return Common.Serialize.DeserializeObjectXml<Record>(jsonText); 
+					string xmlText = ES2.Load<string>(RecordCacheName);
+					return Common.Serialize.DeserializeObjectXml<Record>(xmlText); 
                 }
                 catch (Exception ex)
                 {
@@ -83,9 +83,9 @@ namespace Server.SlotMac
 		
 		public static void save(Record r)
 		{
-			string jsonText = Common.Serialize.SerializeObjectXml(r);  
-			jsonText = Regex.Replace(jsonText, @"[\r\n]|[ ]{2}", string.Empty);
-			ES2.Save(jsonText, RecordCacheName);
+			string xmlText = Common.Serialize.SerializeObjectXml(r);  
+			xmlText = Regex.Replace(xmlText, @"[\r\n]|[ ]{2}", string.Empty);
+			ES2.Save(xmlText, RecordCacheName);
 		}
 	}
 }
