@@ -26,7 +26,7 @@ public sealed class RookieGuide
     }
     public static bool IsPass(Phase phase)
     {
-        return (((long)phase & beingPhase) == 0) ? false : true;
+        return ((long)phase & beingPhase) != 0;
     }
     public static bool Update(Phase phase)
     {
@@ -54,7 +54,7 @@ public sealed class RookieGuide
     }
     public static void ShowGuideAccAttak(bool show)
     {
-        if ((1099511627776L & beingPhase) == 0)
+        if (((long)Phase.AcceFiring & beingPhase) == 0)
         {
             ShowGuideUI(Phase.AcceFiring);
         }
