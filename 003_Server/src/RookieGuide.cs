@@ -18,19 +18,19 @@ public sealed class RookieGuide
     }
     private static Phase currentPhase;
     public static Phase CurrentPhase { get { return currentPhase; } }
-    private static long beingPhase;
+    private static long passedPhases;
     private static Transform lastGuideUI;
     public static void Init()
     {
-        beingPhase = long.Parse(PlayerPrefs.GetString("__THE_CROODS_GAME___Guide", "0"));
+        passedPhases = long.Parse(PlayerPrefs.GetString("__THE_CROODS_GAME___Guide", "0"));
     }
     public static bool IsPass(Phase phase)
     {
-        return ((long)phase & beingPhase) != 0;
+        return ((long)phase & passedPhases) != 0;
     }
     public static bool Update(Phase phase)
     {
-        if (((long)phase & beingPhase) != 0)
+        if (((long)phase & passedPhases) != 0)
             return false;
 
         if(Game.CurrentScene.uiRoot == null)
@@ -54,7 +54,7 @@ public sealed class RookieGuide
     }
     public static void ShowGuideAccAttak(bool show)
     {
-        if (((long)Phase.AcceFiring & beingPhase) == 0)
+        if (((long)Phase.AcceFiring & passedPhases) == 0)
         {
             ShowGuideUI(Phase.AcceFiring);
         }
@@ -83,16 +83,16 @@ public sealed class RookieGuide
         {
             if (lastGuideUI.gameObject.activeSelf)
             {
-                beingPhase |= (long)currentPhase;
-                PlayerPrefs.SetString("__THE_CROODS_GAME___Guide", beingPhase.ToString());
+                passedPhases |= (long)currentPhase;
+                PlayerPrefs.SetString("__THE_CROODS_GAME___Guide", passedPhases.ToString());
             }
         }
         Close();
     }
     public static void Save(Phase phase, bool ui = true)
     {
-        beingPhase |= (long)phase;
-        PlayerPrefs.SetString("__THE_CROODS_GAME___Guide", beingPhase.ToString());
+        passedPhases |= (long)phase;
+        PlayerPrefs.SetString("__THE_CROODS_GAME___Guide", passedPhases.ToString());
         Close();
     }
 }
