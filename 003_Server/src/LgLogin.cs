@@ -51,7 +51,7 @@ public class LgLogin : MonoBehaviour
             // Attendance is shown first only after the lobby guide is passed, keeping the first
             // visit on the lobby story.
             if (NetTime.Code == 1 && !LgDailyAttendance.IsAttendance
-                && RookieGuide.IsPass(RookieGuide.Phase.EnterLobby) == true)
+                && RookieGuide.IsPass(RookieGuide.Phase.EnterLobby))
                 Game.ChangeScene("DailyAttendance");
             else
                 Game.ChangeScene("Lobby");
