@@ -33,8 +33,8 @@ public class Story : MonoBehaviour
             Global.Host.passScenes.Count == 0 && !RookieGuide.IsPass(RookieGuide.Phase.EnterLobby))
         {
             GameObject plot = Instantiate(Resources.Load("Story_UI")) as GameObject;
-            Transform T = Game.CurrentScene.uiRoot.transform.FindChild("Camera/Anchor");
-            plot.transform.parent = T.transform;
+            Transform anchor = Game.CurrentScene.uiRoot.transform.FindChild("Camera/Anchor");
+            plot.transform.parent = anchor;
             plot.transform.localPosition = Vector3.zero;
             plot.transform.localRotation = Quaternion.identity;
             plot.transform.localScale = Vector3.one;
