@@ -22,13 +22,11 @@ public class LgEntryway : MonoBehaviour
                 lp = level.gameObject.AddComponent<LevelParam>();
             }
 
-            lp.level_id = (int)AssetLoader.Instance.levels[i].ID;
+            lp.level_id = AssetLoader.Instance.levels[i].ID;
 
             LevelInfo li = Global.Host.passScenes.Find(pl => pl.levelID == AssetLoader.Instance.levels[i].ID);
 
-            bool will = li != null;
-
-            if (will)
+            if (li != null)
             {
                 Transform t = level.FindChild("Label");
                 UILabel tl = t.GetComponent<UILabel>();
