@@ -221,15 +221,15 @@ public static class Helper
 	{
 		// Each channel is truncated to 0–255 and padded to two hex digits, then joined in r, b, g
 		// order. Example: r=1, g=0, b=0.5 gives "ff7f00".
-		string strD = System.Convert.ToString((int)(color.r * 255.0f), 16);
-		strD = strD.Length < 2 ? '0'+strD : strD;
+		string strR = System.Convert.ToString((int)(color.r * 255.0f), 16);
+		strR = strR.Length < 2 ? '0'+strR : strR;
 		
 		string strB = System.Convert.ToString((int)(color.b * 255.0f), 16);
 		strB = strB.Length < 2 ? '0'+strB : strB;
 		
 		string strG = System.Convert.ToString((int)(color.g * 255.0f), 16);
 		strG = strG.Length < 2 ? '0'+strG : strG;
-		return strD +strB+strG;
+		return strR +strB+strG;
 	}
 	
 	/// <summary>
