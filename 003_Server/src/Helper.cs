@@ -342,8 +342,7 @@ public static class Helper
 		System.DateTime dt = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);//利用构造函数，构造出1970年1月1日0点0分0秒，使用UTC表示
 		// One millisecond is 10000 ticks. Example: 1000 gives one second after the epoch, then
 		// converted to local time.
-		System.DateTime dt2 = dt.Add(new System.TimeSpan(javaMS*10000)).ToLocalTime();//从1970年1月1日0点0分0秒开始向后推javaMS毫秒，并且转换成本地时间
-		return dt2; 
+		return dt.Add(new System.TimeSpan(javaMS*10000)).ToLocalTime();//从1970年1月1日0点0分0秒开始向后推javaMS毫秒，并且转换成本地时间
 	}
 	#endregion Time
     #region addChild
