@@ -320,9 +320,9 @@ public class Game : MonoBehaviour
         {
             if (!String.IsNullOrEmpty(result))
             {
-                string[] a = result.Split(new char[]{'|'});
+                string[] parts = result.Split(new char[]{'|'});
 
-                string[] attr = a[0].Split(new char[]{'$'});
+                string[] attr = parts[0].Split(new char[]{'$'});
                 if (attr != null && attr.Length > 0)
                 {
                     int rank = Global.Host.arenaRank;
@@ -351,13 +351,13 @@ public class Game : MonoBehaviour
                     }   
                 }
 
-                string[] b = a[1].Split(new char[]{';'});
-                for (int i = 0; i < b.Length; ++i)
+                string[] records = parts[1].Split(new char[]{';'});
+                for (int i = 0; i < records.Length; ++i)
                 {
-                    if (String.IsNullOrEmpty(b[i]))
+                    if (String.IsNullOrEmpty(records[i]))
                         continue;
 
-                    attr = b[i].Split(new char[]{'$'});
+                    attr = records[i].Split(new char[]{'$'});
                     if (attr != null && attr.Length > 0)
                     {
                         PkEntity challenger = new PkEntity();
