@@ -257,11 +257,11 @@ public class LgLobby : MonoBehaviour
                     go.transform.localPosition = Vector3.zero;
                     go.transform.localRotation = Quaternion.identity;
                     go.transform.localScale = new Vector3(1, -1, 1);
-                    var tutorial = Global.Host.passScenes.Find(li => li.levelID == Common.AssetLoader.Instance.levels[i].ID);
-                    if (tutorial != null)
+                    var endlessPass = Global.Host.passScenes.Find(li => li.levelID == Common.AssetLoader.Instance.levels[i].ID);
+                    if (endlessPass != null)
                     {
                         var info = go.transform.FindChild("Text").GetComponent<TextMesh>();
-                        info.text = tutorial.frequency.ToString();
+                        info.text = endlessPass.frequency.ToString();
                     }
                     else
                         go.transform.FindChild("Text").gameObject.SetActive(false);
@@ -285,7 +285,7 @@ public class LgLobby : MonoBehaviour
         // The player's own entry in the friends list is skipped.
         for (int i = 0; i < Global.Friends.Count; ++i)
         {
-            if ((Global.Friends[i] == Global.OwnerInfo))
+            if (Global.Friends[i] == Global.OwnerInfo)
                 continue;
 
             var level = Global.Friends[i].passedLevel;
@@ -293,10 +293,10 @@ public class LgLobby : MonoBehaviour
             var nodeRoot = sceneRoot.FindChild("node" + level + "/anniu_02");
             if (nodeRoot != null)
             {
-                var rootPartten = nodeRoot.FindChild("root");
-                if (!rootPartten.gameObject.activeSelf)
+                var headRoot = nodeRoot.FindChild("root");
+                if (!headRoot.gameObject.activeSelf)
                 {
-                    rootPartten.gameObject.SetActive(true);
+                    headRoot.gameObject.SetActive(true);
 
                     var header = nodeRoot.FindChild("root/head/picture");
                     header.GetComponent<MeshRenderer>().material.mainTexture = Global.Friends[i].texture;
@@ -445,8 +445,8 @@ public class LgLobby : MonoBehaviour
             var item = lobby.enterBox.FindChild("background/Item1").GetComponent<UISprite>();
             item.spriteName = role.icon;
             var label = lobby.enterBox.FindChild("background/Item2");
-            var analog = Global.Host.passScenes.Find(li => li.levelID == level);
-            label.gameObject.SetActive(analog == null);
+            var pass = Global.Host.passScenes.Find(li => li.levelID == level);
+            label.gameObject.SetActive(pass == null);
         }
         else
         {
@@ -459,25 +459,25 @@ public class LgLobby : MonoBehaviour
 
         for (int i = 0; i < Global.Host.usedPets.Length; ++i)
         {
-            var pet0 = lobby.enterBox.FindChild("background/MyPets/pet" + i);
+            var petNode = lobby.enterBox.FindChild("background/MyPets/pet" + i);
             // A pet ID of 0 or less marks an empty slot, and its head is hidden.
             if (Global.Host.usedPets[i] > 0)
             {
-                pet0.gameObject.SetActive(true);
+                petNode.gameObject.SetActive(true);
                 var pi = Global.Host.FindFormHoldPets(Global.Host.usedPets[i]);
                 var role = Common.AssetLoader.Instance.roles[(int)pi.roleID];
-                var head = pet0.GetComponent<UISprite>();
+                var head = petNode.GetComponent<UISprite>();
                 head.spriteName = role.icon;
-                var bar = pet0.FindChild("HungerBar").GetComponent<UISlider>();
+                var bar = petNode.FindChild("HungerBar").GetComponent<UISlider>();
                 // Hunger runs from 0 to 100; the slider takes a 0 to 1 value, e.g. 75 becomes
                 // 0.75.
                 bar.value = pi.hunger / 100f;
-                var value = pet0.FindChild("HungerBar/Label").GetComponent<UILabel>();
+                var value = petNode.FindChild("HungerBar/Label").GetComponent<UILabel>();
                 value.text = pi.hunger.ToString() + "%";
-                LgPigpen.UpdateLevelStar(pi, pet0.FindChild("HungerBar/Level"));
+                LgPigpen.UpdateLevelStar(pi, petNode.FindChild("HungerBar/Level"));
             }
             else
-                pet0.gameObject.SetActive(false);
+                petNode.gameObject.SetActive(false);
         }
 
         int star = 0;
