@@ -11,7 +11,7 @@ public class CamControl : MonoBehaviour
     public float shakeTime;
 
     bool shaking;
-    private GameObject lookout;
+    private GameObject sky;
 
     public void Init()
     {
@@ -22,8 +22,8 @@ public class CamControl : MonoBehaviour
         Level level = Common.AssetLoader.Instance.levels.Find((Level l) => { return l.ID == Global.WillEnter; });
         if (level != null)
         {
-            lookout = Instantiate(Resources.Load(level.sky)) as GameObject;
-            lookout.transform.parent = target.transform;
+            sky = Instantiate(Resources.Load(level.sky)) as GameObject;
+            sky.transform.parent = target.transform;
         }
     }
 
