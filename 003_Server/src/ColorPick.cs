@@ -18,8 +18,8 @@ public class ColorPick : MonoBehaviour {
 	public void OnClick()
 	{
 		Vector3 mousePos = Input.mousePosition;
-		int pickerPosX = System.Convert.ToInt32((((mousePos.x*colorPicker.width)/imageWidth)));
-		int pickerPosY = System.Convert.ToInt32((((mousePos.y*colorPicker.height)/imageHeight)));
+		int pickerPosX = System.Convert.ToInt32((mousePos.x*colorPicker.width)/imageWidth);
+		int pickerPosY = System.Convert.ToInt32((mousePos.y*colorPicker.height)/imageHeight);
 		int imageOffsetX = System.Convert.ToInt32(uiTexture.transform.localPosition.x);
 		int imageOffsetY = System.Convert.ToInt32(uiTexture.transform.localPosition.y);
 		// The click position is scaled from widget size to texture size and shifted by the
