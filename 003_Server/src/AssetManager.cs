@@ -36,18 +36,18 @@ public sealed class AssetManager : Common.AssetLoader
     //首先Resources.Load来加载文件，如果不存在，则发出警告返回空链表。如果存在则将内容传递给父类的方法。
     protected override List<T> LoadFile<T>(string file)
 	{
-		List<T>	handlerList = new List<T>();
+		List<T>	list = new List<T>();
 
 		TextAsset textAsset = Resources.Load(file) as TextAsset;
 		if(textAsset == null)
 		{
 			Debug.LogWarning("not find config " + file);
 			// Callers get an empty list, never null.
-			return handlerList;
+			return list;
 		}
 		
-		ParseText<T>(file, handlerList, textAsset.text);
-		return handlerList;
+		ParseText<T>(file, list, textAsset.text);
+		return list;
 	}
 	
     //载入Localization配置，首先文件名称是固定的，读取出来后，需要采用UTF-8编码格式
