@@ -221,15 +221,15 @@ public static class Helper
 	{
 		// Each channel is truncated to 0–255 and padded to two hex digits, then joined in r, b, g
 		// order. Example: r=1, g=0, b=0.5 gives "ff7f00".
-		string strD = System.Convert.ToString((int)(color.r * 255.0f), 16);
-		strD = strD.Length < 2 ? '0'+strD : strD;
+		string strR = System.Convert.ToString((int)(color.r * 255.0f), 16);
+		strR = strR.Length < 2 ? '0'+strR : strR;
 		
 		string strB = System.Convert.ToString((int)(color.b * 255.0f), 16);
 		strB = strB.Length < 2 ? '0'+strB : strB;
 		
 		string strG = System.Convert.ToString((int)(color.g * 255.0f), 16);
 		strG = strG.Length < 2 ? '0'+strG : strG;
-		return strD +strB+strG;
+		return strR +strB+strG;
 	}
 	
 	/// <summary>
@@ -342,8 +342,7 @@ public static class Helper
 		System.DateTime dt = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);//利用构造函数，构造出1970年1月1日0点0分0秒，使用UTC表示
 		// One millisecond is 10000 ticks. Example: 1000 gives one second after the epoch, then
 		// converted to local time.
-		System.DateTime dt2 = dt.Add(new System.TimeSpan(javaMS*10000)).ToLocalTime();//从1970年1月1日0点0分0秒开始向后推javaMS毫秒，并且转换成本地时间
-		return dt2; 
+		return dt.Add(new System.TimeSpan(javaMS*10000)).ToLocalTime();//从1970年1月1日0点0分0秒开始向后推javaMS毫秒，并且转换成本地时间
 	}
 	#endregion Time
     #region addChild
