@@ -28,13 +28,13 @@ public class Parabolic : MonoBehaviour
 		// the falling branch.
 		if (this.fall || base.transform.position.y >= this.target.y + this.elevation)
 		{
-			Vector3 vector = this.target - base.transform.position;
-			float num = Vector3.Angle(vector.normalized, this.dir);
+			Vector3 toTarget = this.target - base.transform.position;
+			float angle = Vector3.Angle(toTarget.normalized, this.dir);
 			this.velocity = this.dir;
-			Vector3 vector2 = this.velocity * this.speed * Mathf.Cos(num / 180f * 3.14159274f);
-			vector2.y = 0f;
-			this.velocity = vector2;
-			this.velocity.y = -this.speed * Mathf.Sin(num / 180f * 3.14159274f);
+			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * 3.14159274f);
+			horizontal.y = 0f;
+			this.velocity = horizontal;
+			this.velocity.y = -this.speed * Mathf.Sin(angle / 180f * 3.14159274f);
 			// Subtracting g, which is normally negative, raises speed each frame. With g = -9.81,
 			// speed goes 100, 109.81, and so on, independent of frame time.
 			this.speed -= this.g;
@@ -42,23 +42,23 @@ public class Parabolic : MonoBehaviour
 		}
 		else
 		{
-			Vector3 vector3 = this.target - base.transform.position;
+			Vector3 toTarget = this.target - base.transform.position;
 			if (this.dir == Vector3.zero)
 			{
-				vector3.y = 0f;
-				this.dir = vector3.normalized;
+				toTarget.y = 0f;
+				this.dir = toTarget.normalized;
 				// On the first frame the horizontal direction is fixed and the apex is set halfway
 				// along it. For a horizontal distance of 10, the apex is 5 along dir.
-				this.ele = base.transform.position + vector3.magnitude * 0.5f * this.dir;
+				this.ele = base.transform.position + toTarget.magnitude * 0.5f * this.dir;
 				this.ele.y = this.target.y + this.elevation;
 				base.transform.forward = this.dir;
 			}
-			float num2 = Vector3.Angle((this.ele - base.transform.position).normalized, this.dir);
+			float angle = Vector3.Angle((this.ele - base.transform.position).normalized, this.dir);
 			this.velocity = this.dir;
-			Vector3 vector4 = this.velocity * this.speed * Mathf.Cos(num2 / 180f * 3.14159274f);
-			vector4.y = 0f;
-			this.velocity = vector4;
-			this.velocity.y = this.speed * Mathf.Sin(num2 / 180f * 3.14159274f);
+			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * 3.14159274f);
+			horizontal.y = 0f;
+			this.velocity = horizontal;
+			this.velocity.y = this.speed * Mathf.Sin(angle / 180f * 3.14159274f);
 		}
 	}
 
