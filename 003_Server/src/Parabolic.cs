@@ -31,10 +31,10 @@ public class Parabolic : MonoBehaviour
 			Vector3 toTarget = this.target - base.transform.position;
 			float angle = Vector3.Angle(toTarget.normalized, this.dir);
 			this.velocity = this.dir;
-			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * 3.14159274f);
+			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * Mathf.PI);
 			horizontal.y = 0f;
 			this.velocity = horizontal;
-			this.velocity.y = -this.speed * Mathf.Sin(angle / 180f * 3.14159274f);
+			this.velocity.y = -this.speed * Mathf.Sin(angle / 180f * Mathf.PI);
 			// Subtracting g, which is normally negative, raises speed each frame. With g = -9.81,
 			// speed goes 100, 109.81, and so on, independent of frame time.
 			this.speed -= this.g;
@@ -55,10 +55,10 @@ public class Parabolic : MonoBehaviour
 			}
 			float angle = Vector3.Angle((this.ele - base.transform.position).normalized, this.dir);
 			this.velocity = this.dir;
-			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * 3.14159274f);
+			Vector3 horizontal = this.velocity * this.speed * Mathf.Cos(angle / 180f * Mathf.PI);
 			horizontal.y = 0f;
 			this.velocity = horizontal;
-			this.velocity.y = this.speed * Mathf.Sin(angle / 180f * 3.14159274f);
+			this.velocity.y = this.speed * Mathf.Sin(angle / 180f * Mathf.PI);
 		}
 	}
 
