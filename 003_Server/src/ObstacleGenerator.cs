@@ -36,7 +36,7 @@ public class ObstacleGenerator : MonoBehaviour
     private List<Obstacle> obstacle = new List<Obstacle>();
     private List<Vector3> spawners = new List<Vector3>();
     private int lastIndex = -1;
-    private bool teaching = true;
+    private bool tutorialPassed = true;
 
     void Start()
     {
@@ -61,12 +61,12 @@ public class ObstacleGenerator : MonoBehaviour
         {
             if (Global.WillEnter == 1)
             {
-                teaching = RookieGuide.IsPass(RookieGuide.Phase.DodgeDown) && RookieGuide.IsPass(RookieGuide.Phase.DodgeUp);
+                tutorialPassed = RookieGuide.IsPass(RookieGuide.Phase.DodgeDown) && RookieGuide.IsPass(RookieGuide.Phase.DodgeUp);
             }
 
             // Level 1 uses the scripted tutorial pattern until both dodge steps are passed, unless
             // more than two actors are present.
-            if(Global.WillEnter != 1 || ActorManager.Count > 2 || teaching)
+            if(Global.WillEnter != 1 || ActorManager.Count > 2 || tutorialPassed)
             {
                 UpdateObstacleTransform();
             }
