@@ -296,10 +296,10 @@ public class ObstacleGenerator : MonoBehaviour
             obj.SetActive(false);
             obstacle.Add(o);
 
-            GameObject obj1 = Instantiate(obj) as GameObject;
-            Obstacle o1 = obj1.GetComponent<Obstacle>();
-            obj1.SetActive(false);
-            obstacle.Add(o1);
+            GameObject copyObj = Instantiate(obj) as GameObject;
+            Obstacle copy = copyObj.GetComponent<Obstacle>();
+            copyObj.SetActive(false);
+            obstacle.Add(copy);
         }
     }
 
