@@ -237,8 +237,8 @@ public class LgBattle : MonoBehaviour
 	
 	public static void RestartGame ()
 	{
-		LgBattle i = Game.CurrentScene.uiRoot.GetComponent<LgBattle>();
-		i.RandomNewLevel();
+		LgBattle battleInst = Game.CurrentScene.uiRoot.GetComponent<LgBattle>();
+		battleInst.RandomNewLevel();
 	}
 	
 	public void AddCake(bool meat)
@@ -301,8 +301,8 @@ public class LgBattle : MonoBehaviour
         timer = Mathf.Max(timer, currentLevel.timer * 0.5f);
 		timerTween.enabled = false;
 
-        ObstacleGenerator ainst = GameObject.Find("SceneRoot").GetComponent<ObstacleGenerator>();
-        ainst.InitGenerator(currentLevel.ID);
+        ObstacleGenerator generator = GameObject.Find("SceneRoot").GetComponent<ObstacleGenerator>();
+        generator.InitGenerator(currentLevel.ID);
 			
 		Actor ogre = ActorManager.Get(3);
 		if (ogre != null)
@@ -745,12 +745,12 @@ public class LgBattle : MonoBehaviour
             // Time used is level time minus time left. Under threeStarTime gives 3 stars, under
             // threeStarTime + 5 gives 2, and anything slower gives 1. For example, with
             // threeStarTime 20, using 22 s gives 2.
-            float timer = level.timer - battleInst.timer;
-            if (timer < level.threeStarTime)
+            float usedTime = level.timer - battleInst.timer;
+            if (usedTime < level.threeStarTime)
             {
                 star = 3;
             }
-            else if (timer < (level.threeStarTime + 5))
+            else if (usedTime < (level.threeStarTime + 5))
             {
                 star = 2;
             }
