@@ -128,13 +128,13 @@ public class NaturalGenerator : MonoBehaviour
         {
             // Separate rolls for animal and item; a roll at or above the last running total picks
             // nothing, so no animal (or item 0) results.
-            int r = Random.Range(0, 100);
-            int i = Random.Range(0, 100);
+            int animalRoll = Random.Range(0, 100);
+            int itemRoll = Random.Range(0, 100);
             string prefab = string.Empty;
             int item = 0;
             for (int j = 0; j < animalSet.animals.Count; j++)
             {
-                if (r < animalSet.animals[j].rate)
+                if (animalRoll < animalSet.animals[j].rate)
                 {
                     prefab = animalSet.animals[j].prefab;
                     break;
@@ -143,7 +143,7 @@ public class NaturalGenerator : MonoBehaviour
 
             for (int j = 0; j < animalSet.items.Count; j++)
             {
-                if (i < animalSet.items[j].rate)
+                if (itemRoll < animalSet.items[j].rate)
                 {
                     item = animalSet.items[j].id;
                     break;
