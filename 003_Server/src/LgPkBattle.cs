@@ -100,16 +100,16 @@ public class LgPkBattle : MonoBehaviour
 				tran.renderer.enabled = false;
 				PkEntity.Pet pet = teams[i].pets[j];
 				if (pet.property != null) {
-					GameObject o1 = Instantiate(Resources.Load(pet.property.model)) as GameObject;
-					o1.transform.position = tran.position;
-					o1.transform.rotation = tran.rotation;
-					o1.transform.localScale = Vector3.one * 2;
-					PkAI au = o1.AddComponent<PkAI>();
-					au.host = pet;
-					au.player = teams[i];
-					au.camp = i;
-					au.battle = this;
-					pet.body = o1;
+					GameObject petObj = Instantiate(Resources.Load(pet.property.model)) as GameObject;
+					petObj.transform.position = tran.position;
+					petObj.transform.rotation = tran.rotation;
+					petObj.transform.localScale = Vector3.one * 2;
+					PkAI ai = petObj.AddComponent<PkAI>();
+					ai.host = pet;
+					ai.player = teams[i];
+					ai.camp = i;
+					ai.battle = this;
+					pet.body = petObj;
 				}
 			}
 		}
