@@ -32,9 +32,9 @@ public class Engine : MonoBehaviour {
         // on the ground and align up with the outward normal. If the ray misses, the object does
         // not move at all.
         Vector3 direction = (new Vector3(result.x, 0f, 0f) - result).normalized;
-		result += -direction * 6.3f * 0.5f;
+		result += -direction * Global.HitMaxDist * 0.5f;
 		RaycastHit hit;
-		if (Physics.Raycast(result, direction, out hit, 6.3f, 1<<LayerMask.NameToLayer("Ground"))) {
+		if (Physics.Raycast(result, direction, out hit, Global.HitMaxDist, 1<<LayerMask.NameToLayer("Ground"))) {
 			transform.position = hit.point;
 			transform.up = -direction;
 		}
@@ -43,9 +43,9 @@ public class Engine : MonoBehaviour {
 	public void HitGround (ref Vector3 dist)
 	{
         Vector3 direction = (new Vector3(dist.x, 0f, 0f) - dist).normalized;
-		dist = dist + -direction * 6.3f * 0.5f;
+		dist = dist + -direction * Global.HitMaxDist * 0.5f;
 		RaycastHit hit;
-		if (Physics.Raycast(dist, direction, out hit, 6.3f, 1<<LayerMask.NameToLayer("Ground"))) {
+		if (Physics.Raycast(dist, direction, out hit, Global.HitMaxDist, 1<<LayerMask.NameToLayer("Ground"))) {
 			transform.position = hit.point;
 			transform.up = -direction;
 		}
@@ -58,9 +58,9 @@ public class Engine : MonoBehaviour {
 	public static bool CastGround (ref Vector3 dist)
 	{
         Vector3 direction = (new Vector3(dist.x, 0f, 0f) - dist).normalized;
-		dist = dist + -direction * 6.3f;
+		dist = dist + -direction * Global.HitMaxDist;
 		RaycastHit hit;
-		if (Physics.Raycast(dist, direction, out hit, 6.3f*2f, 1<<LayerMask.NameToLayer("Ground"))) {
+		if (Physics.Raycast(dist, direction, out hit, Global.HitMaxDist*2f, 1<<LayerMask.NameToLayer("Ground"))) {
 			dist = hit.point;
 			return true;
 		}
