@@ -249,7 +249,7 @@ public class ObstacleGenerator : MonoBehaviour
         {
             if (obstacle[i].gameObject.activeSelf)
             {
-                Vector3 point = ActorManager.Get(0).transform.position + ActorManager.Get(0).transform.up * 6.228f;
+                Vector3 point = ActorManager.Get(0).transform.position + ActorManager.Get(0).transform.up * Global.EarthRadii;
                 Vector3 dir = (obstacle[i].transform.position - point).normalized;
                 float angleDir = Vector3.Angle(ActorManager.Get(0).transform.forward, dir);
                 if(angleDir > 100.0f) {
@@ -271,7 +271,7 @@ public class ObstacleGenerator : MonoBehaviour
             Vector3 pos = new Vector3();
             if (i == 0)
             {
-                pos = Vector3.forward * 6.228f;
+                pos = Vector3.forward * Global.EarthRadii;
             }
             else
             {
@@ -324,7 +324,7 @@ public class ObstacleGenerator : MonoBehaviour
             pos.x = 0.0f;
             Vector3 dir = (new Vector3(pos.x, 0.0f, 0.0f) - pos).normalized;
 
-            pos += -dir * 6.3f;
+            pos += -dir * Global.HitMaxDist;
 
             RaycastHit hit;
             if(Physics.Raycast(pos, dir, out hit, 50.4f, 1 << LayerMask.NameToLayer("Ground")))
