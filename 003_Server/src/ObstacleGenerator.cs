@@ -36,7 +36,7 @@ public class ObstacleGenerator : MonoBehaviour
     private List<Obstacle> obstacle = new List<Obstacle>();
     private List<Vector3> spawners = new List<Vector3>();
     private int lastIndex = -1;
-    private bool teaching = true;
+    private bool tutorialPassed = true;
 
     void Start()
     {
@@ -61,12 +61,12 @@ public class ObstacleGenerator : MonoBehaviour
         {
             if (Global.WillEnter == 1)
             {
-                teaching = RookieGuide.IsPass(RookieGuide.Phase.DodgeDown) && RookieGuide.IsPass(RookieGuide.Phase.DodgeUp);
+                tutorialPassed = RookieGuide.IsPass(RookieGuide.Phase.DodgeDown) && RookieGuide.IsPass(RookieGuide.Phase.DodgeUp);
             }
 
             // Level 1 uses the scripted tutorial pattern until both dodge steps are passed, unless
             // more than two actors are present.
-            if(Global.WillEnter != 1 || ActorManager.Count > 2 || teaching)
+            if(Global.WillEnter != 1 || ActorManager.Count > 2 || tutorialPassed)
             {
                 UpdateObstacleTransform();
             }
@@ -249,7 +249,7 @@ public class ObstacleGenerator : MonoBehaviour
         {
             if (obstacle[i].gameObject.activeSelf)
             {
-                Vector3 point = ActorManager.Get(0).transform.position + ActorManager.Get(0).transform.up * 6.228f;
+                Vector3 point = ActorManager.Get(0).transform.position + ActorManager.Get(0).transform.up * Global.EarthRadii;
                 Vector3 dir = (obstacle[i].transform.position - point).normalized;
                 float angleDir = Vector3.Angle(ActorManager.Get(0).transform.forward, dir);
                 if(angleDir > 100.0f) {
@@ -271,7 +271,7 @@ public class ObstacleGenerator : MonoBehaviour
             Vector3 pos = new Vector3();
             if (i == 0)
             {
-                pos = Vector3.forward * 6.228f;
+                pos = Vector3.forward * Global.EarthRadii;
             }
             else
             {
@@ -296,10 +296,10 @@ public class ObstacleGenerator : MonoBehaviour
             obj.SetActive(false);
             obstacle.Add(o);
 
-            GameObject obj1 = Instantiate(obj) as GameObject;
-            Obstacle o1 = obj1.GetComponent<Obstacle>();
-            obj1.SetActive(false);
-            obstacle.Add(o1);
+            GameObject copyObj = Instantiate(obj) as GameObject;
+            Obstacle copy = copyObj.GetComponent<Obstacle>();
+            copyObj.SetActive(false);
+            obstacle.Add(copy);
         }
     }
 
@@ -324,7 +324,7 @@ public class ObstacleGenerator : MonoBehaviour
             pos.x = 0.0f;
             Vector3 dir = (new Vector3(pos.x, 0.0f, 0.0f) - pos).normalized;
 
-            pos += -dir * 6.3f;
+            pos += -dir * Global.HitMaxDist;
 
             RaycastHit hit;
             if(Physics.Raycast(pos, dir, out hit, 50.4f, 1 << LayerMask.NameToLayer("Ground")))
