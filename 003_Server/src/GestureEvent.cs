@@ -4,11 +4,11 @@ using System;
 public class GestureEvent : MonoBehaviour {
 
     Vector2 startedPosition = Vector2.zero;
-    bool swiped = true;
+    bool canSwipe = true;
 	
     void OnTap(TapGesture gesture)
     {
-        if (swiped && Battle.CurrentPhase == Battle.Phase.Running)
+        if (canSwipe && Battle.CurrentPhase == Battle.Phase.Running)
             Pick(gesture.Position);
     }
 
@@ -63,7 +63,7 @@ public class GestureEvent : MonoBehaviour {
         }
         else if(e.Phase == FingerMotionPhase.Updated)
         {
-            if (!swiped)
+            if (!canSwipe)
                 return;
 
             // Get the vector that describes the swipe that has occurred
@@ -75,16 +75,16 @@ public class GestureEvent : MonoBehaviour {
             {
                 // finger has moved further than the threshold distance. 
                 // test for Up and Down directions
-                FingerGestures.SwipeDirection tmp = FingerGestures.SwipeDirection.None;
+                FingerGestures.SwipeDirection direction = FingerGestures.SwipeDirection.None;
                 if (deltaOverall.y > 0)
-                    tmp = FingerGestures.SwipeDirection.Up;
+                    direction = FingerGestures.SwipeDirection.Up;
                 else if (deltaOverall.y < 0)
-                    tmp = FingerGestures.SwipeDirection.Down;
+                    direction = FingerGestures.SwipeDirection.Down;
 
-                if (tmp != FingerGestures.SwipeDirection.None)
+                if (direction != FingerGestures.SwipeDirection.None)
                 {
-                    OnSwipeActor(tmp);
-                    swiped = false;
+                    OnSwipeActor(direction);
+                    canSwipe = false;
                 }
             }
         }
@@ -92,7 +92,7 @@ public class GestureEvent : MonoBehaviour {
 
     void OnFingerUp(FingerUpEvent e)
     {
-        swiped = true;
+        canSwipe = true;
     }
 
     static void Pick(Vector2 pt)
