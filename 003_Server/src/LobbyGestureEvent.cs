@@ -70,8 +70,8 @@ public class LobbyGestureEvent : MonoBehaviour
 
         float deltaAngle = gesture.DeltaMove.y * Time.deltaTime * 7.0f;
 
-        float tmp = sumRotAngle + deltaAngle;
-        if (tmp > 0 || tmp < -260)
+        float newAngle = sumRotAngle + deltaAngle;
+        if (newAngle > 0 || newAngle < -260)
             return;
 
         earth.transform.Rotate(Vector3.right, deltaAngle);
