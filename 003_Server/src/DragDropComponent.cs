@@ -28,7 +28,7 @@ public class DragDropPet : MonoBehaviour
     {
         if(LgPigpen.lastHit == null) return;
 
-        if (LgPigpen.lastHit.feed == false)
+        if (!LgPigpen.lastHit.feed)
         {
             args.collider = LgPigpen.lastHit;
             args.sender = this;
@@ -54,7 +54,7 @@ public class DragDropPet : MonoBehaviour
         args.ui = ui;
         args.feed = feed;
 
-        if (ui == true)
+        if (ui)
         {
             transform.root.SendMessage("OnRemovePet", args);
         }
