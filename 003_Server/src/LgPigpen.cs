@@ -566,8 +566,8 @@ public class LgPigpen : MonoBehaviour {
 	}
 
 	void OnFeedAllPet() {
-		bool needUpdated1 = false;
-		bool needUpdated2 = false;
+		bool updateUsedPets = false;
+		bool updatePage = false;
 		if (Global.Host.hasMeatCount > 0) {
 			PlayerInfo player = null;
 			// State is re-read from the cache before it is changed and written back, so feeding
@@ -578,8 +578,8 @@ public class LgPigpen : MonoBehaviour {
 				
 				for (int k=0; k<Global.Host.holdPets.Count;++k) {
 					if (Global.Host.holdPets[k].hunger >= 100) continue;
-					if (!needUpdated1) needUpdated1 = Global.Host.IndexOfUsedPet(Global.Host.holdPets[k].uid) >= 0;
-					if (!needUpdated2) needUpdated2 = (k / LgPigpen.MaxDisplayCount) == (LgPigpen.pageNum);
+					if (!updateUsedPets) updateUsedPets = Global.Host.IndexOfUsedPet(Global.Host.holdPets[k].uid) >= 0;
+					if (!updatePage) updatePage = (k / LgPigpen.MaxDisplayCount) == (LgPigpen.pageNum);
 					
 					int limit = 100 - Global.Host.holdPets[k].hunger;
 					// Each meat adds 8 hunger, so this is the meat needed to reach 100, rounded
@@ -622,8 +622,8 @@ public class LgPigpen : MonoBehaviour {
 			}
 			
 			UpdatePetAges();
-			if (needUpdated1) UpdatePets();
-			if (needUpdated2) SetCurrentDisplay(LgPigpen.pageNum);
+			if (updateUsedPets) UpdatePets();
+			if (updatePage) SetCurrentDisplay(LgPigpen.pageNum);
 		}
 
 		if (!RookieGuide.IsPass(RookieGuide.Phase.Feeding)) {
