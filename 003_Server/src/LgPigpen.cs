@@ -314,15 +314,15 @@ public class LgPigpen : MonoBehaviour {
 	}
 	
 	private static void UpdateHasChickenCount(Transform menu, ItemInfo hasItem, string nodeName) {
-		Transform t1 = menu.FindChild(nodeName + "/Sprite");
+		Transform badge = menu.FindChild(nodeName + "/Sprite");
 		if (hasItem != null && hasItem.count > 0) {
-			t1.gameObject.SetActive(true);
-			UILabel l1 = t1.FindChild( "Label" ).GetComponent< UILabel >();
-			l1.text = hasItem.count.ToString();
+			badge.gameObject.SetActive(true);
+			UILabel countLabel = badge.FindChild( "Label" ).GetComponent< UILabel >();
+			countLabel.text = hasItem.count.ToString();
 		}
 		else {
 			// A count of zero or a missing item hides the count badge.
-			if (t1.gameObject.activeSelf) t1.gameObject.SetActive(false);
+			if (badge.gameObject.activeSelf) badge.gameObject.SetActive(false);
 		}
 	}
 
