@@ -200,13 +200,13 @@ public class LgPigpen : MonoBehaviour {
 	static float GetHatchingRate(int i) {
 		float rate = 1;
 		int hatching = Global.Host.holdPets[i].hatching;
-		if (hatching == 10) {
+		if (hatching == (int)Item.Type.ChickenLevel10) {
 			rate = 3600;	// ChickenLevel10
 		}
-		else if (hatching == 11) {
+		else if (hatching == (int)Item.Type.ChickenLevel11) {
 			rate = 0.5f;	// ChickenLevel11
 		}
-		else if (hatching == 12) {
+		else if (hatching == (int)Item.Type.ChickenLevel12) {
 			rate = 0;		// ChickenLevel12
 		}
 		
