@@ -129,12 +129,12 @@ public class LgShopping : MonoBehaviour
 
     public void SelectTab0()
     {
-        if(inited == false)
+        if(!inited)
         {
             return;
         }
         
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             selectTab = 0;
             UpdateWaresTable(selectTab);
@@ -156,7 +156,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectTab1()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             selectTab = 1;
             UpdateWaresTable(selectTab);
@@ -177,7 +177,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectTab2()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             selectTab = 2;
             UpdateWaresTable(selectTab);
@@ -198,11 +198,11 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare0()
     {
-        if(inited == false)
+        if(!inited)
         {
             return;
         }
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(0);
         }
@@ -210,7 +210,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare1()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(1);
         }
@@ -218,7 +218,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare2()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(2);
         }
@@ -226,7 +226,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare3()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(3);
         }
@@ -234,7 +234,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare4()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(4);
         }
@@ -242,7 +242,7 @@ public class LgShopping : MonoBehaviour
 
     public void SelectWare5()
     {
-        if(UIToggle.current.value == true)
+        if(UIToggle.current.value)
         {
             UpdateWare(5);
         }
