@@ -76,25 +76,25 @@ public class LgPetIntro : MonoBehaviour
 
     void UpdateLevelupMaterial(PetInfo pet, Transform panel)
     {
-        UILabel up1 = panel.FindChild("ReqActorLab").GetComponent<UILabel>();
-        UILabel up2 = panel.FindChild("ReqMeatLab").GetComponent<UILabel>();
+        UILabel reqActorLab = panel.FindChild("ReqActorLab").GetComponent<UILabel>();
+        UILabel reqMeatLab = panel.FindChild("ReqMeatLab").GetComponent<UILabel>();
 
         // At level 5 the requirements and the level-up button are hidden.
         if (pet.Level >= 5)
         {
             //满级.隐藏升级需求
-            up1.gameObject.SetActive(false);
-            up2.gameObject.SetActive(false);
+            reqActorLab.gameObject.SetActive(false);
+            reqMeatLab.gameObject.SetActive(false);
 
             panel.FindChild("LevelupBtn").gameObject.SetActive(false);
         }
         else
         {
             //升级需要的肉.
-            up2.text = NGUITools.L("升级需要【[119933]肉[-]】：") + " " + Global.Host.hasMeatCount + "/" + levelupReqMeat[pet.Level];
+            reqMeatLab.text = NGUITools.L("升级需要【[119933]肉[-]】：") + " " + Global.Host.hasMeatCount + "/" + levelupReqMeat[pet.Level];
             if (Global.Host.hasMeatCount < levelupReqMeat[pet.Level])
             {
-                up2.color = Color.red;
+                reqMeatLab.color = Color.red;
             }
 
             int count = 0;
@@ -108,10 +108,10 @@ public class LgPetIntro : MonoBehaviour
             int cur = pet.experience - (count - (pet.Level + 1));
             string petName = AssetLoader.Instance.roles[pet.roleID].name;
             //升级需要的宠物经验
-            up1.text = NGUITools.L("升级需要") + "【[119933]" + petName + "[-]】:" + cur + "/" + (pet.Level + 1);
+            reqActorLab.text = NGUITools.L("升级需要") + "【[119933]" + petName + "[-]】:" + cur + "/" + (pet.Level + 1);
             if (cur < (pet.Level + 1))
             {
-                up1.color = Color.red;
+                reqActorLab.color = Color.red;
             }
         }
 
