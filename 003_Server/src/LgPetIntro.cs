@@ -279,10 +279,10 @@ public class LgPetIntro : MonoBehaviour
             //减少肉量.
             //开始升级.
 
-            PlayerInfo temp;
-            if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out temp) > 0)
+            PlayerInfo player;
+            if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out player) > 0)
             {
-                Global.Host = temp;
+                Global.Host = player;
                 // The requirement is read from the pet before it is re-fetched from the cached
                 // record, so both must agree on its level.
                 Global.Host.hasMeatCount -= levelupReqMeat[pet.Level];
