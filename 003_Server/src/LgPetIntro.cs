@@ -205,8 +205,8 @@ public class LgPetIntro : MonoBehaviour
                 }
             }
         }
-        float atk2 = (int)(atk * (1 + pet.Level * 0.12f));
-        atkLab.text = NGUITools.L("力量：") + "[11da11]" + atk2 + "[-]";
+        float finalAtk = (int)(atk * (1 + pet.Level * 0.12f));
+        atkLab.text = NGUITools.L("力量：") + "[11da11]" + finalAtk + "[-]";
         UILabel spLab = property.FindChild("MoveSpeed").GetComponent<UILabel>();
         spLab.text = NGUITools.L("移动速度：") + "[11da11]" + role.speed + "[-]";
     }
