@@ -43,7 +43,7 @@ public class LgOpenEgg : MonoBehaviour
                 rarity = 4;
             }
 
-            List<Role> temp = new List<Role>();
+            List<Role> candidates = new List<Role>();
 
             // For item 110 the first draw is reserved for role 1003 while that pet is missing or
             // still below the experience cap.
@@ -52,7 +52,7 @@ public class LgOpenEgg : MonoBehaviour
                 int tempIndex = Global.Host.FindIndexRole(1003);
                 if (tempIndex < 0)
                 {
-                    temp.Add(AssetLoader.Instance.roles[1003]);
+                    candidates.Add(AssetLoader.Instance.roles[1003]);
                 }
                 else
                 {
@@ -68,7 +68,7 @@ public class LgOpenEgg : MonoBehaviour
                         }
                         if (petInfoTemp.experience < count)
                         {
-                            temp.Add(AssetLoader.Instance.roles[1003]);
+                            candidates.Add(AssetLoader.Instance.roles[1003]);
                         }
                     }
                 }
@@ -76,7 +76,7 @@ public class LgOpenEgg : MonoBehaviour
 
             // The rarity pool is built for every later draw, and for draw 0 only when the reserved
             // role was not added.
-            if(((temp.Count==0)&&i==0)||i>0)
+            if(((candidates.Count==0)&&i==0)||i>0)
             {
                 foreach (Role r in AssetLoader.Instance.roles.Values)
                 {
@@ -95,42 +95,42 @@ public class LgOpenEgg : MonoBehaviour
                                 }
                                 if (pet.experience < count)
                                 {
-                                    temp.Add(r);
+                                    candidates.Add(r);
                                 }
                             }
                         }
                         else
                         {
-                            temp.Add(r);
+                            candidates.Add(r);
                         }
                     }
                 }
             }
             
-            if (temp.Count > 0)
+            if (candidates.Count > 0)
             {
                 // A role 1003 candidate always becomes a pet; otherwise only rolls 73..99 of 0..99
                 // do (27 in 100), and every other draw falls through to meat.
-                if (Random.Range(0, 100) > 72||temp[0].ID==1003)
+                if (Random.Range(0, 100) > 72||candidates[0].ID==1003)
                 {
-                    int index = Random.Range(0, temp.Count);
+                    int index = Random.Range(0, candidates.Count);
 
-                    if (addExp.ContainsKey(temp[index].ID))
+                    if (addExp.ContainsKey(candidates[index].ID))
                     {
-                        addExp[temp[index].ID] += 1;
+                        addExp[candidates[index].ID] += 1;
                     }
                     else
                     {
-                        addExp.Add(temp[index].ID, 1);
+                        addExp.Add(candidates[index].ID, 1);
                     }
 
                     UISprite iconSprite = node.FindChild("Pet" + i + "/Icon").GetComponent<UISprite>();
-                    iconSprite.spriteName = temp[index].icon;
+                    iconSprite.spriteName = candidates[index].icon;
 
                     PetInfo pet = Global.Host.holdPets.Find(
                         delegate(PetInfo pi)
                         {
-                            return pi.roleID == temp[index].ID;
+                            return pi.roleID == candidates[index].ID;
                         }
                     );
 
@@ -156,7 +156,7 @@ public class LgOpenEgg : MonoBehaviour
 
                     // Maps the slot number to the drawn role so OnViewPetInfo can show details for
                     // that slot.
-                    randomRoles.Add(i, temp[index].ID);
+                    randomRoles.Add(i, candidates[index].ID);
                     continue;
                 }
             }
@@ -183,16 +183,16 @@ public class LgOpenEgg : MonoBehaviour
         if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out tempPlayer) > 0)
         {
             Global.Host = tempPlayer;
-            foreach (int temp in addExp.Keys)
+            foreach (int roleID in addExp.Keys)
             {
-                int index = Global.Host.FindIndexRole(temp);
+                int index = Global.Host.FindIndexRole(roleID);
                 if (index >= 0)
                 {
                     // A duplicate pet below level 5 and the cap of 15 gains one experience per
                     // copy drawn, clamped to 15; otherwise it is converted to 10..18 meat.
                     if ((Global.Host.holdPets[index].Level< 5) && (Global.Host.holdPets[index].experience < 15))
                     {
-                        Global.Host.holdPets[index].experience += addExp[temp];
+                        Global.Host.holdPets[index].experience += addExp[roleID];
                         Global.Host.holdPets[index].experience = Mathf.Min(Global.Host.holdPets[index].experience, 15);
                     }
                     else
@@ -204,10 +204,10 @@ public class LgOpenEgg : MonoBehaviour
                 else
                 {
                     //添加
-                    PetInfo newPet = Global.Host.GenPets(temp, 100);
+                    PetInfo newPet = Global.Host.GenPets(roleID, 100);
                     // The minus one assumes the new pet already counts the first copy, leaving one
                     // experience per extra copy.
-                    newPet.experience += addExp[temp] - 1;
+                    newPet.experience += addExp[roleID] - 1;
                 }
             }
             Global.Host.hasMeatCount += meatCount;
