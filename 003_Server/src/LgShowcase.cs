@@ -35,14 +35,14 @@ public class LgShowcase : MonoBehaviour
 
             petObject = go.transform;
             
-            GameObject gameObject = GameObject.Find("Spawner");
+            GameObject sceneObject = GameObject.Find("Spawner");
 
-            petObject.position = gameObject.transform.position;
-            petObject.rotation = gameObject.transform.rotation;
+            petObject.position = sceneObject.transform.position;
+            petObject.rotation = sceneObject.transform.rotation;
 
-            gameObject = GameObject.Find("Signs");
+            sceneObject = GameObject.Find("Signs");
 
-            TextMesh tips = gameObject.transform.FindChild("Name").GetComponent<TextMesh>();
+            TextMesh tips = sceneObject.transform.FindChild("Name").GetComponent<TextMesh>();
 			tips.text = AssetLoader.Instance.roles[key].tips;
         }
         else
