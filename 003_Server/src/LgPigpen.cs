@@ -200,13 +200,13 @@ public class LgPigpen : MonoBehaviour {
 	static float GetHatchingRate(int i) {
 		float rate = 1;
 		int hatching = Global.Host.holdPets[i].hatching;
-		if (hatching == 10) {
+		if (hatching == (int)Item.Type.ChickenLevel10) {
 			rate = 3600;	// ChickenLevel10
 		}
-		else if (hatching == 11) {
+		else if (hatching == (int)Item.Type.ChickenLevel11) {
 			rate = 0.5f;	// ChickenLevel11
 		}
-		else if (hatching == 12) {
+		else if (hatching == (int)Item.Type.ChickenLevel12) {
 			rate = 0;		// ChickenLevel12
 		}
 		
@@ -314,15 +314,15 @@ public class LgPigpen : MonoBehaviour {
 	}
 	
 	private static void UpdateHasChickenCount(Transform menu, ItemInfo hasItem, string nodeName) {
-		Transform t1 = menu.FindChild(nodeName + "/Sprite");
+		Transform badge = menu.FindChild(nodeName + "/Sprite");
 		if (hasItem != null && hasItem.count > 0) {
-			t1.gameObject.SetActive(true);
-			UILabel l1 = t1.FindChild( "Label" ).GetComponent< UILabel >();
-			l1.text = hasItem.count.ToString();
+			badge.gameObject.SetActive(true);
+			UILabel countLabel = badge.FindChild( "Label" ).GetComponent< UILabel >();
+			countLabel.text = hasItem.count.ToString();
 		}
 		else {
 			// A count of zero or a missing item hides the count badge.
-			if (t1.gameObject.activeSelf) t1.gameObject.SetActive(false);
+			if (badge.gameObject.activeSelf) badge.gameObject.SetActive(false);
 		}
 	}
 
@@ -566,8 +566,8 @@ public class LgPigpen : MonoBehaviour {
 	}
 
 	void OnFeedAllPet() {
-		bool needUpdated1 = false;
-		bool needUpdated2 = false;
+		bool updateUsedPets = false;
+		bool updatePage = false;
 		if (Global.Host.hasMeatCount > 0) {
 			PlayerInfo player = null;
 			// State is re-read from the cache before it is changed and written back, so feeding
@@ -578,8 +578,8 @@ public class LgPigpen : MonoBehaviour {
 				
 				for (int k=0; k<Global.Host.holdPets.Count;++k) {
 					if (Global.Host.holdPets[k].hunger >= 100) continue;
-					if (!needUpdated1) needUpdated1 = Global.Host.IndexOfUsedPet(Global.Host.holdPets[k].uid) >= 0;
-					if (!needUpdated2) needUpdated2 = (k / LgPigpen.MaxDisplayCount) == (LgPigpen.pageNum);
+					if (!updateUsedPets) updateUsedPets = Global.Host.IndexOfUsedPet(Global.Host.holdPets[k].uid) >= 0;
+					if (!updatePage) updatePage = (k / LgPigpen.MaxDisplayCount) == (LgPigpen.pageNum);
 					
 					int limit = 100 - Global.Host.holdPets[k].hunger;
 					// Each meat adds 8 hunger, so this is the meat needed to reach 100, rounded
@@ -622,8 +622,8 @@ public class LgPigpen : MonoBehaviour {
 			}
 			
 			UpdatePetAges();
-			if (needUpdated1) UpdatePets();
-			if (needUpdated2) SetCurrentDisplay(LgPigpen.pageNum);
+			if (updateUsedPets) UpdatePets();
+			if (updatePage) SetCurrentDisplay(LgPigpen.pageNum);
 		}
 
 		if (!RookieGuide.IsPass(RookieGuide.Phase.Feeding)) {
