@@ -11,7 +11,7 @@ public class SkChain : Skill
 
     public override void Fire()
     {
-        et = true;
+        inProgress = true;
         if (this.target == null)
         {
             // Hosts with uid below 3 lock onto actor 3 when no target is set.
@@ -53,7 +53,7 @@ public class SkChain : Skill
         }
 
         // Waits out the rest of the cast animation before resuming the run animation and clearing
-        // et.
+        // inProgress.
         if (len - e.fireDelay > 0)
         {
             yield return new WaitForSeconds(len - e.fireDelay);
@@ -64,6 +64,6 @@ public class SkChain : Skill
             Host.PlayAnim(host.property.runAnim, false);
         }
 
-        et = false;
+        inProgress = false;
     }
 }

@@ -7,11 +7,11 @@ public class SkEmitter : Skill {
 	
 	/// <summary>
 	/// Pets with uid below 3 fall back to the actor with uid 3 when no target is set; without any
-	/// target nothing fires and et stays true.
+	/// target nothing fires and inProgress stays true.
 	/// </summary>
 	public override void Fire ()
 	{
-		et = true;
+		inProgress = true;
 		if(target == null && Host.uid < 3)
 		{
 			Actor master = ActorManager.Get(3);
@@ -84,9 +84,9 @@ public class SkEmitter : Skill {
 		{
 			Host.PlayAnim(host.property.runAnim, false, 1f);
 		}
-		// et is cleared before the begin effect is destroyed, so the skill counts as finished
+		// inProgress is cleared before the begin effect is destroyed, so the skill counts as finished
 		// while the effect still lingers.
-		et = false;
+		inProgress = false;
 		
 		if(eff.beginLifetime - animLen > 0f) {
 			yield return new WaitForSeconds(eff.beginLifetime - animLen);

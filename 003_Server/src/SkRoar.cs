@@ -6,7 +6,7 @@ public class SkRoar : Skill {
 	
 	public override void Fire()
 	{
-		et = true;
+		inProgress = true;
 		StartCoroutine(OnFiring());
 	}
 	
@@ -72,7 +72,7 @@ public class SkRoar : Skill {
 		if(beginObj != null) {
 			Destroy(beginObj);
 		}
-		et = false;
+		inProgress = false;
 	}
 	
 

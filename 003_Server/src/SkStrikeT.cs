@@ -35,7 +35,7 @@ public class SkStrikeT : Skill {
 	}
 	
 	void Update () {
-		if(!et){
+		if(!inProgress){
 			return ;
 		}
 		// While fireDelay counts down the hit is pending; on reaching zero the hit lands and the
@@ -65,7 +65,7 @@ public class SkStrikeT : Skill {
 				if(continued){
 					fireTime = 0;
 				}else{
-					et = false;
+					inProgress = false;
 				}
 			}
 		}else{
@@ -82,17 +82,17 @@ public class SkStrikeT : Skill {
 	
 	public override void Fire ()
 	{
-		if(et) {
+		if(inProgress) {
 			return ;
 		}
 		OnFiring();
-		et = true;
+		inProgress = true;
 	}
 	
 	public override void Interrupt ()
 	{
 		StopCoroutine("OnFiring");
-		et = false;
+		inProgress = false;
 		Host.PlayAnim(Host.property.poseAnim, false, 1f);
 		clicks = 0;
 		attackSpeed = initAttackSpeed;

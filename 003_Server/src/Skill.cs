@@ -1,15 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Base for skills on an Actor; et marks a skill in progress and is exposed as Ongoing.
+/// Base for skills on an Actor; inProgress marks a skill in progress and is exposed as Ongoing.
 /// </summary>
 public abstract class Skill : MonoBehaviour {
 	
-	public bool Ongoing {get{ return et;}}
+	public bool Ongoing {get{ return inProgress;}}
 	public Actor Host {get{ return host;}}
 	
 	public Lever property;
-	protected bool et;
+	protected bool inProgress;
 	protected Actor host;
 	
 	/// <summary>
