@@ -13,7 +13,7 @@ public class SkChainShot : MonoBehaviour
 	
 	void Start()
 	{	
-		Effect eff =  Common.AssetLoader.Instance.effects[emitter.property.EID] as Effect;
+		Effect eff =  Common.AssetLoader.Instance.effects[emitter.property.EID];
 		speed = eff.flySpeed;
 		// Flight time is distance over fly speed, e.g. 10 units at speed 5 gives 2 seconds; it is
 		// measured once, so a moving target is reached on schedule regardless.
@@ -35,7 +35,7 @@ public class SkChainShot : MonoBehaviour
 			time = lifeTime;
 			target.SendMessage("OnTriggeredBuffs",emitter);
 			if(Common.AssetLoader.Instance.buffs.ContainsKey(emitter.property.BID)){
-				Buffs buff = Common.AssetLoader.Instance.buffs[emitter.property.BID] as Buffs;
+				Buffs buff = Common.AssetLoader.Instance.buffs[emitter.property.BID];
 				if(!buff.backOff){
 					Destroy(gameObject);
 				}else{

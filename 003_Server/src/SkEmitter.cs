@@ -32,7 +32,7 @@ public class SkEmitter : Skill {
 		{
 			Debug.Log("not find effect "+property.EID);
 		}
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		float animLen = Host.PlayAnim(eff.beginAnim, true, 1.0f);
 
 		GameObject beginObj = null;

@@ -21,7 +21,7 @@ public class SkHumanCannon : Skill {
 	IEnumerator OnFiring()
 	{
 		Host.ai.ChangeBehavior(AI.Behavior.Firing);
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		Host.PlayAnim(eff.beginAnim,true,1f);
 		
 		GameObject beginObj = null;

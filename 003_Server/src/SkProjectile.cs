@@ -13,7 +13,7 @@ public class SkProjectile : MonoBehaviour {
 	void Start () {	
 		if(Common.AssetLoader.Instance.effects.ContainsKey(emitter.property.EID))
 		{
-			Effect effect = Common.AssetLoader.Instance.effects[emitter.property.EID] as Effect;
+			Effect effect = Common.AssetLoader.Instance.effects[emitter.property.EID];
 			speed = effect.flySpeed;
 			Vector3 thisPt = transform.up;
 			thisPt.x = 0f;
@@ -72,7 +72,7 @@ public class SkProjectile : MonoBehaviour {
 		bool isBitten = false;
 		if(Common.AssetLoader.Instance.buffs.ContainsKey(emitter.property.BID))
 		{
-			Buffs buff = Common.AssetLoader.Instance.buffs[emitter.property.BID] as Buffs;
+			Buffs buff = Common.AssetLoader.Instance.buffs[emitter.property.BID];
 			isBitten = buff.bitten;
 		}
 

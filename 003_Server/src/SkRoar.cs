@@ -18,7 +18,7 @@ public class SkRoar : Skill {
 		}
 		
 		GameObject beginObj = null;
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		// Without a host the fallback duration is 1.5 times fireDelay.
 		float animLen = eff.fireDelay * 1.5f;
 		if(Host != null){
@@ -82,7 +82,7 @@ public class SkRoar : Skill {
 	/// </summary>
 	void ExciteBuffs(Actor actor)
 	{
-		Buffs buff = ((Buffs)Common.AssetLoader.Instance.buffs[property.BID]).Clone() as Buffs;
+		Buffs buff = Common.AssetLoader.Instance.buffs[property.BID].Clone();
 		SkBuffs sbuff  = actor.gameObject.GetComponent<SkBuffs>();
 		if(sbuff == null){
 			sbuff = actor.gameObject.AddComponent<SkBuffs>();

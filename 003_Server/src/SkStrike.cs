@@ -46,7 +46,7 @@ public class SkStrike : Skill {
 		ongoing = true;
 		time = 0;
 		clicks = 0;
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		if(eff != null) {
 			animLen = Host.GetAnimLength(eff.beginAnim);
 		}
@@ -63,7 +63,7 @@ public class SkStrike : Skill {
 	}
 	
 	IEnumerator OnAttack(){
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		if(target != null)
 		{
 			enemy = target.GetComponent<Actor>();

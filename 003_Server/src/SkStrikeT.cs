@@ -99,7 +99,7 @@ public class SkStrikeT : Skill {
 	}
 
 	void OnFiring(){
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		if(target != null)
 		{
 			tar = target.GetComponent<Actor>();
