@@ -47,7 +47,7 @@ public class SkBuffs : MonoBehaviour
             {
                 Effect e = Common.AssetLoader.Instance.effects[buffs.EID];
 
-                if (!String.IsNullOrEmpty(e.beginPrefab) && buffs.bitten == false) 
+                if (!String.IsNullOrEmpty(e.beginPrefab) && !buffs.bitten) 
                 {//如果是附着效果，那么在角色身上绑定一个本buff装载的特效
                     go = Instantiate(Resources.Load(e.beginPrefab)) as GameObject;
                     if (!String.IsNullOrEmpty(e.beginBind))
@@ -70,7 +70,7 @@ public class SkBuffs : MonoBehaviour
             }
 
             //附着
-            if (buffs.bitten == true && emitter != null)
+            if (buffs.bitten && emitter != null)
             {
                 if (!String.IsNullOrEmpty(beingBind))
                 {
@@ -81,14 +81,14 @@ public class SkBuffs : MonoBehaviour
                     emitter.transform.parent = host.transform;
                 }
             }//减速
-            else if (buffs.palsy == true || buffs.sleep == true)
+            else if (buffs.palsy || buffs.sleep)
             {
                 // Melee and Idle are not interrupted by control buffs.
                 if (host.ai.CurrentBehavior != AI.Behavior.Melee && 
                     host.ai.CurrentBehavior != AI.Behavior.Idle)
                     host.ai.ChangeBehavior(AI.Behavior.Standing);
             }//减速诱敌
-            else if (buffs.backOff == true || buffs.beAllured == true)
+            else if (buffs.backOff || buffs.beAllured)
             {
                 if (host.ai.CurrentBehavior != AI.Behavior.Melee && 
                     host.ai.CurrentBehavior != AI.Behavior.Idle)
@@ -122,7 +122,7 @@ public class SkBuffs : MonoBehaviour
                 host.Speed / host.property.speed;
         }
 
-        if (buffs.bitten == true && emitter != null && emitter.Host != null)
+        if (buffs.bitten && emitter != null && emitter.Host != null)
         {//解除附着
             emitter.transform.parent = null;
             if (emitter.Host.ai.CurrentBehavior != AI.Behavior.Melee && 
@@ -130,12 +130,12 @@ public class SkBuffs : MonoBehaviour
                 emitter.Host.ai.ChangeBehavior(AI.Behavior.Standing);
 
         }
-        else if((buffs.backOff == true || buffs.beAllured == true) && 
+        else if((buffs.backOff || buffs.beAllured) && 
                 host.ai.CurrentBehavior == AI.Behavior.GoBack )//解除诱敌减速
         {
             host.ai.ChangeBehavior(AI.Behavior.Running);
         }
-        else if ((buffs.palsy == true || buffs.sleep == true) &&
+        else if ((buffs.palsy || buffs.sleep) &&
             host.ai.CurrentBehavior == AI.Behavior.Standing &&
             ActorManager.Get(0).ai.CurrentBehavior != AI.Behavior.Melee)//解除减速
         {
