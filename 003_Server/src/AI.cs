@@ -330,7 +330,7 @@ public class AI : MonoBehaviour
 					// radians, times 6.228; the result is compared against world-scale distances
 					// such as boundRadius and RunAwayDistance. Example: 10 degrees gives about
 					// 1.087.
-					float angle = Vector3.Angle(prey, hunt) * Mathf.PI * 6.228f / 180f;
+					float angle = Vector3.Angle(prey, hunt) * Mathf.PI * Global.EarthRadii / 180f;
 					
 					prey = (player.transform.position - transform.position).normalized;
 					prey.x = 0;
@@ -391,7 +391,7 @@ public class AI : MonoBehaviour
 			prey.x = 0;
 			Vector3 hunt = player.transform.up;
 			hunt.x = 0;
-			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * 6.228f / 180f;
+			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * Global.EarthRadii / 180f;
 			
 			if (angle > RunAwayDistance)
 			{
@@ -461,7 +461,7 @@ public class AI : MonoBehaviour
 			prey.x = 0;
 			Vector3 hunt = pre.transform.up;
 			hunt.x = 0;
-			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * 6.228f / 180f;
+			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * Global.EarthRadii / 180f;
 			// Fault tolerance is for the player only. Beyond 17.4384 along the track the running
 			// prey is told to stand and wait. Below 15.570001 a waiting prey resumes. The gap
 			// between the two values keeps the prey from toggling every frame.
@@ -511,7 +511,7 @@ public class AI : MonoBehaviour
 			prey.x = 0;
 			Vector3 hunt = player.transform.up;
 			hunt.x = 0;
-			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * 6.228f / 180f;
+			float angle = Vector3.Angle(prey, hunt) * Mathf.PI * Global.EarthRadii / 180f;
 			// Gaps of 0.2 or less count as level. This prevents sign flicker while catching up.
 			if (angle > 0.2f)
 			{

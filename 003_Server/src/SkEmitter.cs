@@ -65,7 +65,7 @@ public class SkEmitter : Skill {
 			Vector3 bindPt = new Vector3(bind.position.x, 0f, 0f);
 			// Height is the bind point's distance from the x axis minus a fixed radius, used as
 			// the projectile's offset above ground.
-			proj.height = (bind.position-bindPt).magnitude-6.228f;
+			proj.height = (bind.position-bindPt).magnitude-Global.EarthRadii;
 			proj.transform.position = bind.position;
 		}else{
 			proj.height = 0.2f;
