@@ -223,13 +223,13 @@ public class AI : MonoBehaviour
 
 		for (int i = 0; i < 3; i++)
 		{
-			Actor pre = ActorManager.Get(i);
+			Actor hunter = ActorManager.Get(i);
 			
-			if (pre != null)
+			if (hunter != null)
 			{
-				pre.ai.ignoreCatch = 0.8f;
-				pre.ai.ChangeBehavior(Behavior.Running);
-				pre.OnTriggerGodBuff();
+				hunter.ai.ignoreCatch = 0.8f;
+				hunter.ai.ChangeBehavior(Behavior.Running);
+				hunter.OnTriggerGodBuff();
 			}
 		}
 	}
@@ -267,9 +267,9 @@ public class AI : MonoBehaviour
 		}
 		else if (behavior == Behavior.Standing)
 		{
-			int isChange = TestActorTransform();
+			int side = TestActorTransform();
 			
-			if (isChange != 0)
+			if (side != 0)
 			{
 				ChangeBehavior(Behavior.Running);
 			}
