@@ -421,7 +421,7 @@ public class AI : MonoBehaviour
 	
 	void OnBeRunning()
 	{
-		if (OnFaultTolerance() == false)
+		if (!OnFaultTolerance())
 			return;
 		Vector3 dir = transform.forward;
 		// Steer back toward the lane x in orgPtX. Sideways movement is only added when the gap is
