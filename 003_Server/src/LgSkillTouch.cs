@@ -408,7 +408,7 @@ public class LgSkillTouch : MonoBehaviour
 
     bool OnFiringItem(int itemId)
     {
-        Item item = AssetLoader.Instance.items.Find(i1 => i1.id == itemId);
+        Item item = AssetLoader.Instance.items.Find(it => it.id == itemId);
         if (item != null)
         {
             if (item.type == Item.Type.Rebirth || item.type == Item.Type.Coingain || item.type == Item.Type.Expgain)
@@ -553,16 +553,16 @@ public class LgSkillTouch : MonoBehaviour
                 Global.Host.skillSlot[unlockSlot] = 1;
                 Global.Host.lastSaveDate = DateTime.Now.ToString("yyMMddHHmmss");
                 AnalogServer.WriteObjectToCache(Global.Host);
-                int num = 0;
+                int skPos = 0;
                 if (unlockSlot == 0)
                 {
-                    num = 1;
+                    skPos = 1;
                 }
                 else
                 {
-                    num = 3;
+                    skPos = 3;
                 }
-                transform.FindChild("Camera/Anchor/Panel/Skill/sk_" + num + "/lock").gameObject.SetActive(false);
+                transform.FindChild("Camera/Anchor/Panel/Skill/sk_" + skPos + "/lock").gameObject.SetActive(false);
             }
             unlockSlot = -1;
             Battle.CurrentPhase = Battle.LastPhase;
