@@ -458,7 +458,7 @@ public class LgSkillTouch : MonoBehaviour
 
     public IEnumerator ShowItemTools(Item.Type itemType)
     {
-        yield return new WaitForSeconds(5);
+        yield return new WaitForSeconds(ItemTipTime);
     }
 
     public void OnShowPromptUseItem(float timer)
