@@ -7,11 +7,11 @@ public class SkEmitter : Skill {
 	
 	/// <summary>
 	/// Pets with uid below 3 fall back to the actor with uid 3 when no target is set; without any
-	/// target nothing fires and et stays true.
+	/// target nothing fires and inProgress stays true.
 	/// </summary>
 	public override void Fire ()
 	{
-		et = true;
+		inProgress = true;
 		if(target == null && Host.uid < 3)
 		{
 			Actor master = ActorManager.Get(3);
@@ -32,7 +32,7 @@ public class SkEmitter : Skill {
 		{
 			Debug.Log("not find effect "+property.EID);
 		}
-		Effect eff = Common.AssetLoader.Instance.effects[property.EID] as Effect;
+		Effect eff = Common.AssetLoader.Instance.effects[property.EID];
 		float animLen = Host.PlayAnim(eff.beginAnim, true, 1.0f);
 
 		GameObject beginObj = null;
@@ -65,7 +65,7 @@ public class SkEmitter : Skill {
 			Vector3 bindPt = new Vector3(bind.position.x, 0f, 0f);
 			// Height is the bind point's distance from the x axis minus a fixed radius, used as
 			// the projectile's offset above ground.
-			proj.height = (bind.position-bindPt).magnitude-6.228f;
+			proj.height = (bind.position-bindPt).magnitude-Global.EarthRadii;
 			proj.transform.position = bind.position;
 		}else{
 			proj.height = 0.2f;
@@ -84,9 +84,9 @@ public class SkEmitter : Skill {
 		{
 			Host.PlayAnim(host.property.runAnim, false, 1f);
 		}
-		// et is cleared before the begin effect is destroyed, so the skill counts as finished
+		// inProgress is cleared before the begin effect is destroyed, so the skill counts as finished
 		// while the effect still lingers.
-		et = false;
+		inProgress = false;
 		
 		if(eff.beginLifetime - animLen > 0f) {
 			yield return new WaitForSeconds(eff.beginLifetime - animLen);
