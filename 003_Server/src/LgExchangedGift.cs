@@ -60,11 +60,11 @@ public class LgExchangedGift : MonoBehaviour
 
         if (ret)
         {
-            UpdateDate();
+            UpdateData();
         }
     }
     
-    void UpdateDate()
+    void UpdateData()
     {
         PlayerInfo tmp;
         if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out tmp) > 0)
