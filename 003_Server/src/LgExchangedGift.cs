@@ -22,24 +22,24 @@ public class LgExchangedGift : MonoBehaviour
         {
             string args = Game.CurrentScene.args[0].ToString();
 
-            string[] ss = args.Split('^');
+            string[] parts = args.Split('^');
 
-            title = ss[0];
-            explain = ss[1];
+            title = parts[0];
+            explain = parts[1];
 
-            string[] zz = ss[2].Split(';');
+            string[] entries = parts[2].Split(';');
 
-            for (int i = 0; i < zz.Length; i++)
+            for (int i = 0; i < entries.Length; i++)
             {
-                string[] x = zz[i].Split('|');
+                string[] pair = entries[i].Split('|');
 
-                GiftItem gi = new GiftItem();
-                gi.id = int.Parse(x[0]);
-                gi.count = int.Parse(x[1]);
+                GiftItem item = new GiftItem();
+                item.id = int.Parse(pair[0]);
+                item.count = int.Parse(pair[1]);
 
-                if (gi.count > 0)
+                if (item.count > 0)
                 {
-                    items.Add(gi);
+                    items.Add(item);
                 }
             }
 
@@ -73,27 +73,27 @@ public class LgExchangedGift : MonoBehaviour
 
             for (int i = 0; i < items.Count; i++ )
             {
-                Item k = AssetLoader.Instance.items.Find(s => s.id == items[i].id);
+                Item item = AssetLoader.Instance.items.Find(s => s.id == items[i].id);
 
-                if (k != null)
+                if (item != null)
                 {
-                    if (k.type == Item.Type.Sword ||
-                        k.type == Item.Type.Heart ||
-                        k.type == Item.Type.SoulRock ||
-                        k.type == Item.Type.Book ||
-                        k.type == Item.Type.Skill)
+                    if (item.type == Item.Type.Sword ||
+                        item.type == Item.Type.Heart ||
+                        item.type == Item.Type.SoulRock ||
+                        item.type == Item.Type.Book ||
+                        item.type == Item.Type.Skill)
                     {
-                        Global.Host.AddItem(k.id, items[i].count);
+                        Global.Host.AddItem(item.id, items[i].count);
                     }
-                    else if (k.type == Item.Type.Meat)
+                    else if (item.type == Item.Type.Meat)
                     {
                         Global.Host.hasMeatCount += items[i].count;
                     }
-                    else if (k.type == Item.Type.Coupon)
+                    else if (item.type == Item.Type.Coupon)
                     {
-                        Global.Host.coupon += items[i].count * (int)k.userdata;
+                        Global.Host.coupon += items[i].count * (int)item.userdata;
                     }
-                    else if (k.id == 100)
+                    else if (item.id == 100)
                     {
                         Global.Host.gem += UnityEngine.Mathf.Min(items[i].count, 1000);
                     }
@@ -112,24 +112,24 @@ public class LgExchangedGift : MonoBehaviour
         
         for (int i = 1; i < 7; i++ )
         {
-            Transform gt = transform.FindChild("Camera/Anchor/Panel/G" + i);
+            Transform slot = transform.FindChild("Camera/Anchor/Panel/G" + i);
 
-            UISprite ic = gt.FindChild("Sprite").GetComponent<UISprite>();
-            UILabel ia = gt.FindChild("Label").GetComponent<UILabel>();
+            UISprite icon = slot.FindChild("Sprite").GetComponent<UISprite>();
+            UILabel countLabel = slot.FindChild("Label").GetComponent<UILabel>();
 
             if (i <= items.Count)
             {
-                Item k = AssetLoader.Instance.items.Find(s => s.id == items[i - 1].id);
+                Item item = AssetLoader.Instance.items.Find(s => s.id == items[i - 1].id);
 
-                if (k != null)
+                if (item != null)
                 {
-                    ic.spriteName = k.icon;
-                    ia.text = "X" + items[i - 1].count;
+                    icon.spriteName = item.icon;
+                    countLabel.text = "X" + items[i - 1].count;
                     continue;
                 }
             }
 
-            gt.gameObject.SetActive(false);
+            slot.gameObject.SetActive(false);
         }
     }
 
