@@ -137,24 +137,24 @@ public class LgExchangedGift : MonoBehaviour
     {
         transform.FindChild("Camera/Anchor/Panel/Mask").gameObject.SetActive(true);
 
-         UnityEngine.Transform rec = transform.FindChild("Camera/Anchor/Panel/ReceiveBtn");
-        rec.gameObject.SetActive(false);
+         UnityEngine.Transform receiveBtn = transform.FindChild("Camera/Anchor/Panel/ReceiveBtn");
+        receiveBtn.gameObject.SetActive(false);
 
-        string bb = "lingqulibao";
+        string fxName = "lingqulibao";
 
         if (Global.Language == GCore.Language.English)
         {
-            bb = "lingqulibao_en";
+            fxName = "lingqulibao_en";
         }
 
-        GameObject tatolFx = Instantiate(Resources.Load(bb)) as GameObject;
-        tatolFx.layer = gameObject.layer;
-        tatolFx.transform.parent = rec.parent;
+        GameObject receiveFx = Instantiate(Resources.Load(fxName)) as GameObject;
+        receiveFx.layer = gameObject.layer;
+        receiveFx.transform.parent = receiveBtn.parent;
 
-        tatolFx.transform.localPosition = UnityEngine.Vector3.zero;
-        tatolFx.transform.localScale = UnityEngine.Vector3.one * 120;
+        receiveFx.transform.localPosition = UnityEngine.Vector3.zero;
+        receiveFx.transform.localScale = UnityEngine.Vector3.one * 120;
 
-        UnityEngine.Object.Destroy(tatolFx, 2.4f);
+        UnityEngine.Object.Destroy(receiveFx, 2.4f);
 
         Game.ChangeScene("Setting", 2.6f);
     }
