@@ -15,14 +15,14 @@ public class LgDailyAttendance : MonoBehaviour
     {
         dayTrans = transform.FindChild("Camera/Anchor/Panel");
 
-        string tmpStr = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
+        string lastTicks = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
 
-        if (!string.IsNullOrEmpty(tmpStr))
+        if (!string.IsNullOrEmpty(lastTicks))
         {
-            System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-            int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
+            System.DateTime lastDate = new System.DateTime(long.Parse(lastTicks));
+            int daysSince = (int)(NetTime.Now.Date - lastDate.Date).TotalDays;
 
-            if (today == 1 || today == 0)
+            if (daysSince == 1 || daysSince == 0)
             {
                 myDaily = PlayerPrefs.GetString("__THE_CROODS_GAME___Daily", string.Empty);
             }
@@ -58,13 +58,13 @@ public class LgDailyAttendance : MonoBehaviour
     {
         get
         {
-            string tmpStr = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
+            string lastTicks = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
 
-            if (!string.IsNullOrEmpty(tmpStr))
+            if (!string.IsNullOrEmpty(lastTicks))
             {
-                System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-                int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
-                return today == 0;
+                System.DateTime lastDate = new System.DateTime(long.Parse(lastTicks));
+                int daysSince = (int)(NetTime.Now.Date - lastDate.Date).TotalDays;
+                return daysSince == 0;
             }
 
             return false;
