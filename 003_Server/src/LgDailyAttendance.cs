@@ -51,7 +51,7 @@ public class LgDailyAttendance : MonoBehaviour
             }
         }
 
-        Reflash();
+        Refresh();
     }
 
     public static bool IsAttendance
@@ -71,7 +71,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
     }
 
-    void Reflash()
+    void Refresh()
     {
         int today = (int)NetTime.Now.DayOfWeek;
 
@@ -114,7 +114,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
     }
 
-    void Reflash(int i)
+    void Refresh(int i)
     {
         Transform flip = dayTrans.FindChild("Day" + i + "/ReceiveButton");
         flip.gameObject.SetActive(false);
@@ -211,7 +211,7 @@ public class LgDailyAttendance : MonoBehaviour
             AnalogServer.WriteObjectToCache(Global.Host);
         }
 
-        Reflash(tday);
+        Refresh(tday);
 
         Game.ChangeScene("Lobby", 1.5f);
     }
