@@ -156,7 +156,7 @@ public class LgDailyAttendance : MonoBehaviour
         PlayerPrefs.SetString("__THE_CROODS_GAME___Daily", myDaily);
         PlayerPrefs.SetString("__THE_CROODS_GAME___DailyTime", NetTime.Now.Ticks.ToString());
 
-        int numMeat = 0, numSword = 0, numHeart = 0, numGem = 0, numTicket = 0;
+        int numMeat = 0, numTimeItem = 0, numWishingItem = 0, numGem = 0, numTicket = 0;
 
         if (attendance + 1 == 1)
         {
@@ -168,7 +168,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
         else if (attendance + 1 == 3)
         {
-            numSword = 2;
+            numTimeItem = 2;
         }
         else if (attendance + 1 == 4)
         {
@@ -184,7 +184,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
         else if (attendance + 1 == 7)
         {
-            numHeart = 1;
+            numWishingItem = 1;
         }
 
         PlayerInfo tmp;
@@ -195,14 +195,14 @@ public class LgDailyAttendance : MonoBehaviour
             Global.Host.hasMeatCount += numMeat;
             Global.Host.coupon += numTicket;
 
-            if (numSword > 0)
+            if (numTimeItem > 0)
             {
-                Global.Host.AddItem(108, numSword);
+                Global.Host.AddItem(108, numTimeItem);
             }
 
-            if (numHeart > 0)
+            if (numWishingItem > 0)
             {
-                Global.Host.AddItem(109, numHeart);
+                Global.Host.AddItem(109, numWishingItem);
             }
 
             Global.Host.gem += numGem;
