@@ -228,8 +228,8 @@ public class LgDailyAttendance : MonoBehaviour
         GameObject yanhua = Instantiate(Resources.Load("yanhua")) as GameObject;
         yanhua.layer = gameObject.layer;
 
-        Transform tt = transform.FindChild("Camera/Anchor/Panel/Day" + (attendance + 1) + "/OK");
-        Helper.Bind(tt, yanhua);
+        Transform okMark = transform.FindChild("Camera/Anchor/Panel/Day" + (attendance + 1) + "/OK");
+        Helper.Bind(okMark, yanhua);
 
         OnReceveAward(attendance + 1);
     }
