@@ -61,8 +61,8 @@ public class LgFeedback : MonoBehaviour
         pars.Add("speakerid", SystemInfo.deviceUniqueIdentifier);
         pars.Add("text", inputContext);
 
-        HttpEx ee = new HttpEx(this);
-        ee.POST(szUrl, pars, string.Empty);
+        HttpEx http = new HttpEx(this);
+        http.POST(szUrl, pars, string.Empty);
 
         input.value = string.Empty;
         inputLab.text = string.Empty;
@@ -92,24 +92,24 @@ public class LgFeedback : MonoBehaviour
             if (result.Length > 4)
             {
                 UITextList label = transform.FindChild("Camera/Anchor/Panel/Context").GetComponent<UITextList>();
-                string[] k = result.Split('|');
+                string[] messages = result.Split('|');
 
-                for (int i = 0; i < k.Length; i++)
+                for (int i = 0; i < messages.Length; i++)
                 {
-                    if (string.IsNullOrEmpty(k[i]))
+                    if (string.IsNullOrEmpty(messages[i]))
                     {
                         continue;
                     }
 
-                    string[] xx = k[i].Split('#');
+                    string[] fields = messages[i].Split('#');
 
-                    if (!xx[0].Equals("System"))
+                    if (!fields[0].Equals("System"))
                     {
-                        label.Add("[33ee44]" + NGUITools.L("我：") + "[-][009911]" + xx[1] + "[-]");
+                        label.Add("[33ee44]" + NGUITools.L("我：") + "[-][009911]" + fields[1] + "[-]");
                     }
                     else
                     {
-                        label.Add("[33ee44]" + NGUITools.L("系统：") + "[-][009911]" + xx[1] + "[-]");
+                        label.Add("[33ee44]" + NGUITools.L("系统：") + "[-][009911]" + fields[1] + "[-]");
                     }
                 }
             }
