@@ -56,7 +56,7 @@ public class HUDText : MonoBehaviour {
 	private float           movementStart = 0.0f;
 	private float           entAlpha = 0.0f;
 	
-	private TextMesh        textMeshs;
+	private TextMesh        textMesh;
 	
 	/// <summary>
 	/// Offset rises over 3 s, alpha fades between 1 s and 3 s, scale pops in during the first 0.25
@@ -86,9 +86,9 @@ public class HUDText : MonoBehaviour {
 
 		transform.localScale = new Vector3(scaleScale, scaleScale, 1f);
 		
-		textMeshs = transform.GetComponentInChildren<TextMesh>();
-		textMeshs.text = number.ToString();
-		textMeshs.color = color;
+		textMesh = transform.GetComponentInChildren<TextMesh>();
+		textMesh.text = number.ToString();
+		textMesh.color = color;
 		
 		movementStart = Time.realtimeSinceStartup;
 
@@ -115,7 +115,7 @@ public class HUDText : MonoBehaviour {
         entOffset.y = offsetCurve.Evaluate(curTime) * offsetScale;
 		entAlpha = alphaCurve.Evaluate(curTime);
 
-		textMeshs.color = new Color(textMeshs.color.r, textMeshs.color.g, textMeshs.color.b, entAlpha);
+		textMesh.color = new Color(textMesh.color.r, textMesh.color.g, textMesh.color.b, entAlpha);
 		
 		float ratio = scaleCurve.Evaluate(curTime);
 		// Never zero scale, which would make the transform degenerate.
