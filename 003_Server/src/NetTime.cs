@@ -41,7 +41,7 @@ public class NetTime : MonoBehaviour {
 		
 		if (string.IsNullOrEmpty(www.error))
 		{
-			SplitString(www);
+			ParseDate(www);
 		}else
 		{
 			Code = -1;
@@ -49,7 +49,7 @@ public class NetTime : MonoBehaviour {
 	}
 	
 	
-	private static void SplitString(WWW www)
+	private static void ParseDate(WWW www)
 	{
 		// Expects "year-month-day". The resulting time is midnight with unspecified kind.
 		string[] timeStr = www.text.Split(new char[]{'-'});
