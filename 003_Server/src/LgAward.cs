@@ -121,17 +121,17 @@ public class LgAward : MonoBehaviour {
 			}
 		}
 		
-		Transform o = root.Find("Win/Ogre");
-		o.gameObject.SetActive(Global.LastLevel.ogreID > 0);
+		Transform ogre = root.Find("Win/Ogre");
+		ogre.gameObject.SetActive(Global.LastLevel.ogreID > 0);
 		if(Global.LastLevel.ogreID > 0){
-			UISprite sp = o.Find("Icon").GetComponent<UISprite>();
+			UISprite sp = ogre.Find("Icon").GetComponent<UISprite>();
 			sp.spriteName = Common.AssetLoader.Instance.roles[Global.LastLevel.ogreID].icon;
 			// Ogre moves only when a reward is missing: right of meat, or left of a coupon.
 			if(Global.LastLevel.meat <= 0 || Global.LastLevel.coupon <= 0){
 				if(Global.LastLevel.meat > 0) {
-					o.localPosition = new Vector2(-68, o.localPosition.y);
+					ogre.localPosition = new Vector2(-68, ogre.localPosition.y);
 				}else if(Global.LastLevel.coupon > 0){
-					o.localPosition = new Vector2(68, o.localPosition.y);
+					ogre.localPosition = new Vector2(68, ogre.localPosition.y);
 				}
 			}
 			PetInfo pet = Global.Host.holdPets.Find(
@@ -143,11 +143,11 @@ public class LgAward : MonoBehaviour {
 				int exp = 0;
 				for(int idx = 1; idx <= pet.Level; idx++) {	exp += idx;	}
 				if(exp <= pet.experience){
-					o.FindChild("Upgrade").gameObject.SetActive(true);
-					o.FindChild("Exp").gameObject.SetActive(false);
+					ogre.FindChild("Upgrade").gameObject.SetActive(true);
+					ogre.FindChild("Exp").gameObject.SetActive(false);
 				}else{
-					o.FindChild("Exp").gameObject.SetActive(true);
-					o.FindChild("Upgrade").gameObject.SetActive(false);
+					ogre.FindChild("Exp").gameObject.SetActive(true);
+					ogre.FindChild("Upgrade").gameObject.SetActive(false);
 				}
 			}
 		}
