@@ -186,7 +186,7 @@ public class LgAward : MonoBehaviour {
 				lvl ++;
 			}
 			Global.WillEnter = lvl;
-			if(Global.WillEnter <= 28)
+			if(Global.WillEnter <= Global.MaxLevelNum)
 			{
 				Game.ChangeScene("Battle",0f,true);
 			}else
