@@ -157,8 +157,8 @@ public class LgSetting : MonoBehaviour
 			
 			if (Global.OwnerInfo != null) {
 				var node = transform.FindChild("Camera/Anchor/Panel/Tab1");
-				var theSprite = node.FindChild("Sina").GetComponent<UITexture>();
-				theSprite.mainTexture = Resources.Load("sina_g", typeof(Texture2D)) as Texture2D;
+				var theTexture = node.FindChild("Sina").GetComponent<UITexture>();
+				theTexture.mainTexture = Resources.Load("sina_g", typeof(Texture2D)) as Texture2D;
 				theLab = node.FindChild("Sina/Name").GetComponent<UILabel>();
 				theLab.text = "登录新浪微博";
 			}
