@@ -80,18 +80,18 @@ public class LgDailyAttendance : MonoBehaviour
             today = 7;
         }
 
-        int d = today - lastDayOfWeek;
+        int dayGap = today - lastDayOfWeek;
 
-        if (d != 0 && d != 1)
+        if (dayGap != 0 && dayGap != 1)
         {
             attendance = 0;
-            d = 1;
+            dayGap = 1;
         }
 
         for (int i = 1; i < 8; i++)
         {
             Transform flip = dayTrans.FindChild("Day" + i + "/ReceiveButton");
-            flip.gameObject.SetActive(i == attendance + 1 && d != 0);
+            flip.gameObject.SetActive(i == attendance + 1 && dayGap != 0);
 
             flip = dayTrans.FindChild("Day" + i + "/OK");
             flip.gameObject.SetActive(i <= attendance);
@@ -142,13 +142,13 @@ public class LgDailyAttendance : MonoBehaviour
             today = 7;
         }
 
-        int d = today - lastDayOfWeek;
+        int dayGap = today - lastDayOfWeek;
 
-        if (d == 1)
+        if (dayGap == 1)
         {
             myDaily = myDaily + "|" + today;
         }
-        else if (d != 0)
+        else if (dayGap != 0)
         {
             myDaily = today.ToString();
         }
