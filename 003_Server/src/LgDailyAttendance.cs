@@ -108,8 +108,8 @@ public class LgDailyAttendance : MonoBehaviour
             if (i <= attendance + 1)
             {
                 flip = dayTrans.FindChild("Day" + i + "/Sprite");
-                UISprite ss = flip.GetComponent<UISprite>();
-                ss.spriteName = "dljl_2";
+                UISprite daySprite = flip.GetComponent<UISprite>();
+                daySprite.spriteName = "dljl_2";
             }
         }
     }
@@ -129,8 +129,8 @@ public class LgDailyAttendance : MonoBehaviour
         }
 
         flip = dayTrans.FindChild("Day" + i + "/Sprite");
-        UISprite ss = flip.GetComponent<UISprite>();
-        ss.spriteName = "dljl_2";
+        UISprite daySprite = flip.GetComponent<UISprite>();
+        daySprite.spriteName = "dljl_2";
     }
 
     void OnReceveAward(int tday)
