@@ -16,11 +16,11 @@ public class LgGift : MonoBehaviour
     // Lists the gift on Panel/Label, a "name Xcount" line for each field above 0.
     public static void Show(Transform ui, Gift g)
     {
-        int[] n = Counts(g);
+        int[] counts = Counts(g);
         string text = string.Empty;
-        for (int i = 0; i < n.Length; i++)
-            if (n[i] > 0)
-                text += NGUITools.L(AssetLoader.Instance.items.Find(it => it.id == ids[i]).name) + " X" + n[i] + "\n";
+        for (int i = 0; i < counts.Length; i++)
+            if (counts[i] > 0)
+                text += NGUITools.L(AssetLoader.Instance.items.Find(it => it.id == ids[i]).name) + " X" + counts[i] + "\n";
         ui.FindChild("Camera/Anchor/Panel/Label").GetComponent<UILabel>().text = text;
     }
 
@@ -31,12 +31,12 @@ public class LgGift : MonoBehaviour
         if (AnalogServer.ReadObjectFromCache<PlayerInfo>(out p) > 0)
         {
             Global.Host = p;
-            int[] n = Counts(g);
-            p.coupon += n[0];
-            p.hasMeatCount += n[1];
-            p.gem += n[2];
-            for (int i = 3; i < n.Length; i++)
-                p.AddItem(ids[i], n[i]);
+            int[] counts = Counts(g);
+            p.coupon += counts[0];
+            p.hasMeatCount += counts[1];
+            p.gem += counts[2];
+            for (int i = 3; i < counts.Length; i++)
+                p.AddItem(ids[i], counts[i]);
             mark(p);
             p.lastSaveDate = System.DateTime.Now.ToString("yyMMddHHmmss");
             AnalogServer.WriteObjectToCache(p);
