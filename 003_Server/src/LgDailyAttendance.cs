@@ -15,14 +15,14 @@ public class LgDailyAttendance : MonoBehaviour
     {
         dayTrans = transform.FindChild("Camera/Anchor/Panel");
 
-        string tmpStr = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
+        string lastTicks = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
 
-        if (!string.IsNullOrEmpty(tmpStr))
+        if (!string.IsNullOrEmpty(lastTicks))
         {
-            System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-            int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
+            System.DateTime lastDate = new System.DateTime(long.Parse(lastTicks));
+            int daysSince = (int)(NetTime.Now.Date - lastDate.Date).TotalDays;
 
-            if (today == 1 || today == 0)
+            if (daysSince == 1 || daysSince == 0)
             {
                 myDaily = PlayerPrefs.GetString("__THE_CROODS_GAME___Daily", string.Empty);
             }
@@ -51,27 +51,27 @@ public class LgDailyAttendance : MonoBehaviour
             }
         }
 
-        Reflash();
+        Refresh();
     }
 
     public static bool IsAttendance
     {
         get
         {
-            string tmpStr = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
+            string lastTicks = PlayerPrefs.GetString("__THE_CROODS_GAME___DailyTime", string.Empty);
 
-            if (!string.IsNullOrEmpty(tmpStr))
+            if (!string.IsNullOrEmpty(lastTicks))
             {
-                System.DateTime tmpDT = new System.DateTime(long.Parse(tmpStr));
-                int today = (int)(NetTime.Now.Date - tmpDT.Date).TotalDays;
-                return today == 0;
+                System.DateTime lastDate = new System.DateTime(long.Parse(lastTicks));
+                int daysSince = (int)(NetTime.Now.Date - lastDate.Date).TotalDays;
+                return daysSince == 0;
             }
 
             return false;
         }
     }
 
-    void Reflash()
+    void Refresh()
     {
         int today = (int)NetTime.Now.DayOfWeek;
 
@@ -80,18 +80,18 @@ public class LgDailyAttendance : MonoBehaviour
             today = 7;
         }
 
-        int d = today - lastDayOfWeek;
+        int dayGap = today - lastDayOfWeek;
 
-        if (d != 0 && d != 1)
+        if (dayGap != 0 && dayGap != 1)
         {
             attendance = 0;
-            d = 1;
+            dayGap = 1;
         }
 
         for (int i = 1; i < 8; i++)
         {
             Transform flip = dayTrans.FindChild("Day" + i + "/ReceiveButton");
-            flip.gameObject.SetActive(i == attendance + 1 && d != 0);
+            flip.gameObject.SetActive(i == attendance + 1 && dayGap != 0);
 
             flip = dayTrans.FindChild("Day" + i + "/OK");
             flip.gameObject.SetActive(i <= attendance);
@@ -108,13 +108,13 @@ public class LgDailyAttendance : MonoBehaviour
             if (i <= attendance + 1)
             {
                 flip = dayTrans.FindChild("Day" + i + "/Sprite");
-                UISprite ss = flip.GetComponent<UISprite>();
-                ss.spriteName = "dljl_2";
+                UISprite daySprite = flip.GetComponent<UISprite>();
+                daySprite.spriteName = "dljl_2";
             }
         }
     }
 
-    void Reflash(int i)
+    void Refresh(int i)
     {
         Transform flip = dayTrans.FindChild("Day" + i + "/ReceiveButton");
         flip.gameObject.SetActive(false);
@@ -129,8 +129,8 @@ public class LgDailyAttendance : MonoBehaviour
         }
 
         flip = dayTrans.FindChild("Day" + i + "/Sprite");
-        UISprite ss = flip.GetComponent<UISprite>();
-        ss.spriteName = "dljl_2";
+        UISprite daySprite = flip.GetComponent<UISprite>();
+        daySprite.spriteName = "dljl_2";
     }
 
     void OnReceveAward(int tday)
@@ -142,13 +142,13 @@ public class LgDailyAttendance : MonoBehaviour
             today = 7;
         }
 
-        int d = today - lastDayOfWeek;
+        int dayGap = today - lastDayOfWeek;
 
-        if (d == 1)
+        if (dayGap == 1)
         {
             myDaily = myDaily + "|" + today;
         }
-        else if (d != 0)
+        else if (dayGap != 0)
         {
             myDaily = today.ToString();
         }
@@ -156,7 +156,7 @@ public class LgDailyAttendance : MonoBehaviour
         PlayerPrefs.SetString("__THE_CROODS_GAME___Daily", myDaily);
         PlayerPrefs.SetString("__THE_CROODS_GAME___DailyTime", NetTime.Now.Ticks.ToString());
 
-        int numMeat = 0, numSword = 0, numHeart = 0, numGem = 0, numTicket = 0;
+        int numMeat = 0, numTimeItem = 0, numWishingItem = 0, numGem = 0, numTicket = 0;
 
         if (attendance + 1 == 1)
         {
@@ -168,7 +168,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
         else if (attendance + 1 == 3)
         {
-            numSword = 2;
+            numTimeItem = 2;
         }
         else if (attendance + 1 == 4)
         {
@@ -184,7 +184,7 @@ public class LgDailyAttendance : MonoBehaviour
         }
         else if (attendance + 1 == 7)
         {
-            numHeart = 1;
+            numWishingItem = 1;
         }
 
         PlayerInfo tmp;
@@ -195,14 +195,14 @@ public class LgDailyAttendance : MonoBehaviour
             Global.Host.hasMeatCount += numMeat;
             Global.Host.coupon += numTicket;
 
-            if (numSword > 0)
+            if (numTimeItem > 0)
             {
-                Global.Host.AddItem(108, numSword);
+                Global.Host.AddItem(108, numTimeItem);
             }
 
-            if (numHeart > 0)
+            if (numWishingItem > 0)
             {
-                Global.Host.AddItem(109, numHeart);
+                Global.Host.AddItem(109, numWishingItem);
             }
 
             Global.Host.gem += numGem;
@@ -211,7 +211,7 @@ public class LgDailyAttendance : MonoBehaviour
             AnalogServer.WriteObjectToCache(Global.Host);
         }
 
-        Reflash(tday);
+        Refresh(tday);
 
         Game.ChangeScene("Lobby", 1.5f);
     }
@@ -228,8 +228,8 @@ public class LgDailyAttendance : MonoBehaviour
         GameObject yanhua = Instantiate(Resources.Load("yanhua")) as GameObject;
         yanhua.layer = gameObject.layer;
 
-        Transform tt = transform.FindChild("Camera/Anchor/Panel/Day" + (attendance + 1) + "/OK");
-        Helper.Bind(tt, yanhua);
+        Transform okMark = transform.FindChild("Camera/Anchor/Panel/Day" + (attendance + 1) + "/OK");
+        Helper.Bind(okMark, yanhua);
 
         OnReceveAward(attendance + 1);
     }
